@@ -1,0 +1,88 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace CreatePS
+{
+    internal class MicroStation
+    {
+        private clsErrorLogs oErrLog = new clsErrorLogs();
+        /// <summary>
+        /// Creates the MicroStation print component through COM, initialises it on the drawing and
+        /// has it write a PostScript file to sPort. Returns 1 on success and -1 on any exception,
+        /// with the message in rsErr. sOutputFileName is never assigned here.
+        /// </summary>
+        public int GetPSFile(string sInputFileName, string sPort, ref string sOutputFileName, ref string rsErr)
+        {
+            int iRet = -1;
+            object[] oArgs;
+            Type oMSType;
+            object oMSObject = null;
+
+            try
+            {
+                oMSType = Type.GetTypeFromProgID("PrintMicroStationDrw.clsPrintMStation");
+                oMSObject = Activator.CreateInstance(oMSType);
+
+                oArgs = new object[] { sInputFileName };
+                oMSObject.GetType().InvokeMember("InitialiseMS", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
+
+                // The third argument stays empty because a port is given. PrintToDevice passes the
+                // same two slots the other way round.
+                oArgs = new object[] { sInputFileName, sPort, "" };
+                oMSObject.GetType().InvokeMember("GetPSFile", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
+
+                // Releasing here is skipped when either call throws, so a failed job leaves the
+                // COM object to the finalizer.
+                Marshal.ReleaseComObject(oMSObject);
+                iRet = 1;
+            }
+            catch (Exception Ex)
+            {
+                oErrLog.WriteErrorLogs(Ex.Message, Ex.ToString(), "MicroStation");
+                iRet = -1;
+                rsErr = Ex.Message;
+
+                return iRet;
+            }
+
+            return iRet;
+        }
+        /// <summary>
+        /// Same sequence as GetPSFile, but it sends the drawing to a named printer instead of a
+        /// file.
+        /// </summary>
+        public int PrintToDevice(string sInputFileName, string sPrinterName, ref string rsErr)
+        {
+            int iRet = -1;
+            object[] oArgs;
+            Type oMSType;
+            object oMSObject = null;
+
+            try
+            {
+                oMSType = Type.GetTypeFromProgID("PrintMicroStationDrw.clsPrintMStation");
+                oMSObject = Activator.CreateInstance(oMSType);
+
+                oArgs = new object[] { sInputFileName };
+                oMSObject.GetType().InvokeMember("InitialiseMS", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
+
+                // The port slot is empty and the printer name goes in the third slot.
+                oArgs = new object[] { sInputFileName, "", sPrinterName };
+                oMSObject.GetType().InvokeMember("GetPSFile", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
+
+                Marshal.ReleaseComObject(oMSObject);
+                iRet = 1;
+            }
+            catch (Exception Ex)
+            {
+                oErrLog.WriteErrorLogs(Ex.Message, Ex.ToString(), "MicroStation");
+                iRet = -1;
+                rsErr = Ex.Message;
+
+                return iRet;
+            }
+
+            return iRet;
+        }
+    }
+}

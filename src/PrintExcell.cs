@@ -1,0 +1,123 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using System.IO;
+using System.Reflection;
+
+namespace CreatePS
+{
+    class PrintExcell
+    {
+
+        /// <summary>
+        /// This fuction used to print the excell work Sheet
+        /// </summary>
+        /// <param name="sInputFileName">sInputFileName</param>
+        /// <param name="sPrintDevise">sPrintDevise</param>
+        /// <param name="sPort">sPort</param>
+        /// <param name="sOutputFileName">sOutputFileName</param>
+        /// <param name="rsErr">rsErr</param>
+        /// <returns>return 1 or -1 </returns>
+        public int ConvertExcellToPS(string sInputFileName, string sPrintDevise, string sPort, ref string sOutputFileName, ref  string rsErr)
+        {
+
+            clsErrorLogs oErrLog = new clsErrorLogs();
+            int iRet = 0;
+            Type oExcelType = null;
+            object oExcelApp = null;
+            object oActiveWorkBook = null;
+            object oExWorkSheets = null;
+
+            object oWorkBooks;
+
+
+            string sFile = sInputFileName;
+
+            object oExMissing = System.Reflection.Missing.Value;
+            try
+            {
+
+
+                // oExcelApp is a local that is always null here, so every call starts a new Excel.
+                if (oExcelApp == null)
+                {
+
+                    //get the com type from the prog id
+                    oExcelType = Type.GetTypeFromProgID("Excel.Application");
+                    oExcelApp = Activator.CreateInstance(oExcelType);
+                }
+
+                //opening workbook
+                oActiveWorkBook = null;
+                // A missing file leaves iRet at 0 with no message, and Excel is left running.
+                if (File.Exists(sFile))
+                {
+                    oWorkBooks = oExcelApp.GetType().InvokeMember("Workbooks", BindingFlags.GetProperty, null, oExcelApp, null);
+                    object[] oArgs = { sFile };
+
+
+                    oActiveWorkBook = oWorkBooks.GetType().InvokeMember("Open", BindingFlags.InvokeMethod, null, oWorkBooks, oArgs);
+                    oArgs = new object[] { true };
+                    oExcelApp.GetType().InvokeMember("Visible", BindingFlags.SetProperty, null, oExcelApp, oArgs);
+                    if (oExcelApp != null)
+                    {
+                        oArgs = new object[] { sFile };
+
+                        // Eight slots map positionally to PrintOut's parameters, in the order
+                        // From, To, Copies, Preview, ActivePrinter, PrintToFile, Collate,
+                        // PrToFileName. oParms[7] stays null.
+                        Object[] oParms = new Object[8];
+
+                        oParms[0] = 1;                      //From
+                        oParms[1] = Type.Missing;           //To 
+                        oParms[2] = 1;                      //Copies
+                        oParms[3] = false;                  //Preview
+                        oParms[4] = sPrintDevise;           //Active Printer
+                        oParms[5] = true;                   //Print To File
+                        // Although labelled PrToFileName, this slot is Collate by position.
+                        oParms[6] = false;                  //PrToFileName   
+
+                        oExWorkSheets = oActiveWorkBook.GetType().InvokeMember("Worksheets", BindingFlags.GetProperty, null, oActiveWorkBook, null);
+
+                        try
+                        {
+                            // Printing errors are swallowed, so the method still reports 1 when
+                            // nothing printed.
+                            oExWorkSheets.GetType().InvokeMember("PrintOut", BindingFlags.InvokeMethod, null, oExWorkSheets, oParms);
+                        }
+
+                        catch
+                        {
+                        }
+
+
+                        object[] Parm = { false };
+                        // False closes the workbook without saving changes.
+                        oActiveWorkBook.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, oActiveWorkBook, Parm);
+                        Parm = new object[] { 0 };
+                        oExcelApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, oExcelApp, null);
+                        oExcelApp = null;
+                        oExcelType = null;
+
+                        iRet = 1;
+                    }
+                    else
+                    {
+                        rsErr = WMsg.MsgManager.GetMessage("M_6042");
+                        iRet = -1;
+                        oErrLog.WriteErrorLogs("Failed to open workBook", "Failed to open workBook", "PrintExcell.cs");
+                    }
+                }
+            }
+            catch (NullReferenceException ex)
+            {
+                oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintExcell.cs");
+                rsErr = ex.Message;
+                iRet = -1;
+            }
+
+            return iRet;
+
+        }
+    }
+}

@@ -1,0 +1,201 @@
+using System;
+using System.Windows.Forms;
+using System.IO;
+using System.Reflection;
+using System.Diagnostics;
+using WMsg;
+
+namespace CreatePS
+{
+    class PrintWord
+    {
+        private clsErrorLogs oErrLog = new clsErrorLogs();
+
+        public enum SaveMode
+        {
+            Save = 1,
+            Abandon = 2,
+
+        }
+        //enum used to indicate the return value from the function. 
+        public enum ReturnCodes
+        {
+            Success = 1,
+            Failure = -1,
+            NoDocuments = 0
+        }
+
+        private object moWordApp;
+        private object moActiveDoc;
+        private object moDocuments;
+        /// <summary>
+        /// Opens the document in a visible Word, prints it with PrintOut to sPrintDevise, closes it
+        /// and quits Word. Returns Success only if each step up to the printing succeeds.
+        /// </summary>
+        public PrintWord.ReturnCodes ConvertWordToPS(string sInputFileName, string sPrintDevise, string sPort, ref string sOutputFileName, ref string rsErr)
+        {
+
+            PrintWord.ReturnCodes iRet = PrintWord.ReturnCodes.Failure;
+
+
+            //opening word
+            try
+            {
+                if (moWordApp == null)
+                {
+                    //get the com type from the prog id
+
+                    Type oWordType = Type.GetTypeFromProgID("Word.Application");
+                    moWordApp = Activator.CreateInstance(oWordType);
+                }
+                //making word visible
+                object[] oArgs = { true };
+                // If Word fails to start or show, the method returns at once and no document is
+                // opened.
+                moWordApp.GetType().InvokeMember("Visible", BindingFlags.SetProperty, null, moWordApp, oArgs);
+
+                iRet = PrintWord.ReturnCodes.Success;
+            }
+            catch (Exception ex)
+            {
+                oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintWord");
+                rsErr = ex.Message;
+                iRet = PrintWord.ReturnCodes.Failure;
+            }
+
+            if (iRet != PrintWord.ReturnCodes.Success)
+                return iRet;
+
+            //opening document
+            object oDocs = null;
+            try
+            {
+
+                moActiveDoc = null;
+                if (moWordApp != null)
+                {
+                    // A missing file or a failed Open only sets rsErr. Control still reaches
+                    // PrintOut, which runs on whatever document Word has active.
+                    if (File.Exists(sInputFileName))
+                    {
+
+                        oDocs = moWordApp.GetType().InvokeMember("Documents", BindingFlags.GetProperty, null, moWordApp, null);
+
+                        object[] oArgs = { sInputFileName };
+                        moActiveDoc = oDocs.GetType().InvokeMember("Open", BindingFlags.InvokeMethod, null, oDocs, oArgs);
+                        if (moActiveDoc != null)
+                        {
+                            iRet = PrintWord.ReturnCodes.Success;
+                        }
+                        else
+                        {
+                            rsErr = MsgManager.GetMessage("M_6036");
+                        }
+                    }
+                    else
+                    {
+                        rsErr = MsgManager.GetMessage("M_6955");
+                    }
+                }
+                else
+                {
+                    rsErr = MsgManager.GetMessage("M_6409");
+                    oErrLog.WriteErrorLogs("Microsoft Word is either not running or not connected.", "", "PrintWord");
+                }
+            }
+            catch (Exception ex)
+            {
+                oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintWord");
+                rsErr = ex.Message;
+            }
+
+
+            //Printing the file to the given printer with the Word API.
+            try
+            {
+                if (moWordApp != null)
+                {
+
+                    //this is used to pass the Empty Values in instead of default arguments.as C# does not have the pptional parameters 
+                    object oMissing = System.Reflection.Missing.Value;
+
+                    // Only the fourteenth positional argument is filled, the printer name. The
+                    // others are Missing so Word uses its defaults.
+                    object[] oArgs = { oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, sPrintDevise, oMissing, oMissing, oMissing, oMissing, oMissing };
+
+                    moWordApp.GetType().InvokeMember("PrintOut", BindingFlags.InvokeMethod, null, moWordApp, oArgs);
+
+                    // This Success overwrites any failure from the open step, so the result
+                    // reflects only whether PrintOut threw.
+                    iRet = PrintWord.ReturnCodes.Success;
+                }
+            }
+            catch (Exception ex)
+            {
+                oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintWord");
+                rsErr = ex.Message;
+            }
+            if (iRet != PrintWord.ReturnCodes.Success)
+                return iRet;
+
+            //Closing the docs that are opened while Printing Process
+            try
+            {
+                object oActivePath = null;
+                if (moActiveDoc != null)
+                {
+                    oActivePath = moActiveDoc.GetType().InvokeMember("Path", BindingFlags.GetProperty, null, moActiveDoc, null);
+                    if ((oActivePath != null) && (oActivePath.ToString() != string.Empty))
+                    {
+                        // True asks Word to save changes on close. A document without a path,
+                        // which was never saved, is left open.
+                        object[] oArgs = { true };
+                        moActiveDoc.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, moActiveDoc, oArgs);
+                        iRet = PrintWord.ReturnCodes.Success;
+                    }
+                    else
+                    {
+                        rsErr = MsgManager.GetMessage("M_7048");
+                    }
+                }
+                else
+                {
+                    rsErr = MsgManager.GetMessage("M_6450");
+                }
+            }
+            catch (Exception ex)
+            {
+                oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintWord");
+                rsErr = ex.Message;
+            }
+
+            //Quit the  WORD Application.
+            try
+            {
+                if (moWordApp != null)
+                {
+                    moWordApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, moWordApp, null);
+                    iRet = PrintWord.ReturnCodes.Success;
+                    moWordApp = null;
+                    moActiveDoc = null;
+                    // Forces collection so the released COM wrappers free their references and the
+                    // Word process can exit.
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
+                else
+                {
+                    rsErr = MsgManager.GetMessage("M_6420");
+                }
+            }
+            catch (Exception ex)
+            {
+                oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintWord");
+                rsErr = ex.Message;
+
+            }
+
+            return iRet;
+        }
+    }
+}

@@ -192,6 +192,7 @@ namespace CreatePS
             if (Program_Path != "")
             {
                 string Output_File_Name = System.IO.Path.GetFileNameWithoutExtension(strFilePath);
+                new ConvertToPSDirectMethod().PrintToAdobePDF(strFilePath);
             }
         }
         #endregion

@@ -629,6 +629,13 @@ namespace CreatePS
                 System.Management.ManagementObjectCollection mocDefault = mosPrinterLookupDefault.Get();
                 int i = mocPrinter.Count;
 
+                // Records the current default printer, so that the restore overload can put it
+                // back.
+                foreach (System.Management.ManagementObject mo in mocDefault)
+                {
+                    sDefaultprinterName = mo.Properties["Name"].Value.ToString();
+                    sNewPrinterSet = printerDevice;
+                }
                 try
                 {
                     string myPath = "win32_printer.DeviceId='" + EscapeWql(printerDevice) + "'";

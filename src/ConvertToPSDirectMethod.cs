@@ -276,8 +276,7 @@ namespace CreatePS
                     {
                         // Creates the application from its registered ProgID only when no instance
                         // is held from an earlier call.
-                        Type WordObject = Type.GetTypeFromProgID("MSProject.Application");
-                        moProjectApp = Activator.CreateInstance(WordObject);
+                        moProjectApp = Interaction.CreateObject("MSProject.Application");
                     }
 
                     //Make the application visible

@@ -153,6 +153,13 @@ namespace CreatePS
                         }
                         break;
 
+                    case ".DGN":
+                        MicroStation objMStation = new MicroStation();
+                        iRet = objMStation.GetPSFile(sInputFileName, sPort, ref sOutputFileName, ref rsErr);
+                        if (iRet == 1)
+                            iRet = setPrintSettings.CheckPs(sPort, ref rsErr);
+                        break;
+
                     case "IMAGE":
 
                         Imagesprinting imagepro = new Imagesprinting();

@@ -20,8 +20,7 @@ namespace CreatePS
 
             try
             {
-                oMSType = Type.GetTypeFromProgID("PrintMicroStationDrw.clsPrintMStation");
-                oMSObject = Activator.CreateInstance(oMSType);
+                oMSObject = Microsoft.VisualBasic.Interaction.CreateObject("PrintMicroStationDrw.clsPrintMStation");
 
                 oArgs = new object[] { sInputFileName };
                 oMSObject.GetType().InvokeMember("InitialiseMS", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
@@ -32,8 +31,9 @@ namespace CreatePS
                 oMSObject.GetType().InvokeMember("GetPSFile", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
 
                 // Releasing here is skipped when either call throws, so a failed job leaves the
-                // COM object to the finalizer.
-                Marshal.ReleaseComObject(oMSObject);
+                // COM object to the finalizer. An object that is not a COM object is not released.
+                if (Marshal.IsComObject(oMSObject))
+                    Marshal.ReleaseComObject(oMSObject);
                 iRet = 1;
             }
             catch (Exception Ex)
@@ -60,8 +60,7 @@ namespace CreatePS
 
             try
             {
-                oMSType = Type.GetTypeFromProgID("PrintMicroStationDrw.clsPrintMStation");
-                oMSObject = Activator.CreateInstance(oMSType);
+                oMSObject = Microsoft.VisualBasic.Interaction.CreateObject("PrintMicroStationDrw.clsPrintMStation");
 
                 oArgs = new object[] { sInputFileName };
                 oMSObject.GetType().InvokeMember("InitialiseMS", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
@@ -70,7 +69,8 @@ namespace CreatePS
                 oArgs = new object[] { sInputFileName, "", sPrinterName };
                 oMSObject.GetType().InvokeMember("GetPSFile", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
 
-                Marshal.ReleaseComObject(oMSObject);
+                if (Marshal.IsComObject(oMSObject))
+                    Marshal.ReleaseComObject(oMSObject);
                 iRet = 1;
             }
             catch (Exception Ex)

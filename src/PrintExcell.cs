@@ -43,8 +43,7 @@ namespace CreatePS
                 {
 
                     //get the com type from the prog id
-                    oExcelType = Type.GetTypeFromProgID("Excel.Application");
-                    oExcelApp = Activator.CreateInstance(oExcelType);
+                    oExcelApp = Microsoft.VisualBasic.Interaction.CreateObject("Excel.Application");
                 }
 
                 //opening workbook

@@ -45,8 +45,7 @@ namespace CreatePS
                 {
                     //get the com type from the prog id
 
-                    Type oWordType = Type.GetTypeFromProgID("Word.Application");
-                    moWordApp = Activator.CreateInstance(oWordType);
+                    moWordApp = Microsoft.VisualBasic.Interaction.CreateObject("Word.Application");
                 }
                 //making word visible
                 object[] oArgs = { true };

@@ -169,9 +169,8 @@ namespace CreatePS
                     object[] lsParameter = new object[1];
                     lsParameter[0] = true;
                     oErrLog.WriteErrorLogs("Entered(StartAutoCAD-0)", "ok", "WrenchAutoCadLinks.cs");
-                    Type lType = Type.GetTypeFromProgID("AutoCAD.Application");
                     oErrLog.WriteErrorLogs("Entered(StartAutoCAD-1)", "ok", "WrenchAutoCadLinks.cs");
-                    this.moAcadApp = Activator.CreateInstance(lType);
+                    this.moAcadApp = Microsoft.VisualBasic.Interaction.CreateObject("AutoCAD.Application");
                     oErrLog.WriteErrorLogs("Entered(StartAutoCAD-2)", "ok", "WrenchAutoCadLinks.cs");
                     this.moAcadApp.GetType().InvokeMember("Visible", BindingFlags.SetProperty, null, this.moAcadApp, lsParameter);
                     oErrLog.WriteErrorLogs("Entered(StartAutoCAD-3)", "ok", "WrenchAutoCadLinks.cs");

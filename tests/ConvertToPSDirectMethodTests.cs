@@ -11,7 +11,9 @@ namespace CreatePS.Tests
 {
     public class ConvertToPSDirectMethodTests : IDisposable
     {
-        const string WindowsKey = @"Software\Microsoft\Windows NT\CurrentVersion\Windows";
+        // The key path as SaveandUpdateDefaultPrinter writes it: Mono's registry caches each
+        // spelling of a path apart, so the tests read it the same way.
+        const string WindowsKey = "Software\\\\Microsoft\\\\Windows NT\\\\CurrentVersion\\\\Windows";
         readonly string msOldDevice;
 
         public ConvertToPSDirectMethodTests()

@@ -6,4 +6,4 @@ cd "$(dirname "$0")/.."
 bash stubs/setup.sh
 dotnet build tests/CreatePS.Tests.csproj -nologo -v q
 runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/bin/Debug/net48/CreatePS.Tests.dll -parallel none "$@"
+MONO_IOMAP=all xvfb-run -a mono "$runner" tests/bin/Debug/net48/CreatePS.Tests.dll -parallel none -noshadow "$@"

@@ -5,7 +5,10 @@ using Link = CreatePS.WrenchAutoCADLink;
 
 namespace CreatePS.Tests
 {
-    public class AutoCADTests : PrinterTest
+    /// <summary>
+    /// Drawings in the AutoCAD stand-in's form, and a link with one of them open.
+    /// </summary>
+    public abstract class AutoCADTest : PrinterTest
     {
         protected const string Title =
             "<blockref name='TITLE'><attribute tag='DWGNO' text='A-100' x='10' y='5' z='0'/><attribute tag='REV' text='1'/></blockref>" +
@@ -25,6 +28,10 @@ namespace CreatePS.Tests
             return oLink;
         }
 
+    }
+
+    public class AutoCADTests : AutoCADTest
+    {
         static object Value(Link oLink, string sBlock, string sTag)
         {
             object oValue = null;

@@ -145,9 +145,9 @@ namespace Hosts
 
         public AcadLayout ActiveLayout { get; set; }
 
-        public AcadLayouts Layouts
+        public AcadCollection<AcadLayout> Layouts
         {
-            get { return new AcadLayouts(Drawing.Layouts); }
+            get { return new AcadCollection<AcadLayout>(Drawing.Layouts); }
         }
 
         public AcadDatabase Database
@@ -529,26 +529,6 @@ namespace Hosts
         }
     }
 
-    public class AcadLayouts
-    {
-        private readonly List<AcadLayout> moLayouts;
-
-        internal AcadLayouts(List<AcadLayout> voLayouts)
-        {
-            moLayouts = voLayouts;
-        }
-
-        public int Count
-        {
-            get { return moLayouts.Count; }
-        }
-
-        public AcadLayout Item(int Index)
-        {
-            return moLayouts[Index];
-        }
-    }
-
     public class AcadLayout
     {
         // The media this stand-in's plotter offers.
@@ -685,13 +665,13 @@ namespace Hosts
             moDrawing = voDrawing;
         }
 
-        public AcadFileDependencies FileDependencies
+        public AcadCollection<AcadFileDependency> FileDependencies
         {
             get
             {
                 List<AcadFileDependency> loList = new List<AcadFileDependency>();
                 Collect(moDrawing, loList, new HashSet<string>());
-                return new AcadFileDependencies(loList);
+                return new AcadCollection<AcadFileDependency>(loList, 1);
             }
         }
 
@@ -707,7 +687,7 @@ namespace Hosts
             }
         }
 
-        public AcadBlocks Blocks
+        public AcadCollection<AcadBlockRecord> Blocks
         {
             get
             {
@@ -721,18 +701,24 @@ namespace Hosts
                 }
                 foreach (string sName in moDrawing.Definitions.Keys.Where(d => !loBlocks.Any(b => string.Equals(b.Name, d, StringComparison.OrdinalIgnoreCase))))
                     loBlocks.Add(new AcadBlockRecord(sName, "", null));
-                return new AcadBlocks(loBlocks);
+                return new AcadCollection<AcadBlockRecord>(loBlocks);
             }
         }
     }
 
-    public class AcadFileDependencies
+    /// <summary>
+    /// A collection read by Count and Item(index), indexed from 0, or from 1 as
+    /// FileDependencies is.
+    /// </summary>
+    public class AcadCollection<T>
     {
-        private readonly List<AcadFileDependency> moItems;
+        private readonly List<T> moItems;
+        private readonly int miFirst;
 
-        internal AcadFileDependencies(List<AcadFileDependency> voItems)
+        internal AcadCollection(List<T> voItems, int iFirst = 0)
         {
             moItems = voItems;
+            miFirst = iFirst;
         }
 
         public int Count
@@ -740,12 +726,9 @@ namespace Hosts
             get { return moItems.Count; }
         }
 
-        /// <summary>
-        /// Indexed from 1 to Count.
-        /// </summary>
-        public AcadFileDependency Item(int Index)
+        public T Item(int Index)
         {
-            return moItems[Index - 1];
+            return moItems[Index - miFirst];
         }
     }
 
@@ -765,26 +748,6 @@ namespace Hosts
         public string FullFileName { get; }
 
         public string FoundPath { get; }
-    }
-
-    public class AcadBlocks
-    {
-        private readonly List<AcadBlockRecord> moItems;
-
-        internal AcadBlocks(List<AcadBlockRecord> voItems)
-        {
-            moItems = voItems;
-        }
-
-        public int Count
-        {
-            get { return moItems.Count; }
-        }
-
-        public AcadBlockRecord Item(int Index)
-        {
-            return moItems[Index];
-        }
     }
 
     /// <summary>

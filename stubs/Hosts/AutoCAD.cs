@@ -347,7 +347,7 @@ namespace Hosts
             InsertionPoint = vdPoint;
         }
 
-        public string Name { get; protected set; }
+        public string Name { get; }
 
         public string EffectiveName { get; internal set; }
 

@@ -99,7 +99,7 @@ namespace System.Management
             foreach (string sName in Win32Printers.Names())
             {
                 if ((sDeviceId == null || sDeviceId == sName) && (!bDefault || sDefault == sName))
-                    loRows.Add(new ManagementObject("win32_printer.DeviceId='" + sName.Replace("\\", "\\\\").Replace("'", "\\'") + "'"));
+                    loRows.Add(new ManagementObject(sName, true));
             }
             return new ManagementObjectCollection(loRows);
         }
@@ -171,8 +171,13 @@ namespace System.Management
         private bool mbLoaded;
 
         public ManagementObject(string path)
+            : this(Win32Printers.DeviceId(path), true)
         {
-            msName = Win32Printers.DeviceId(path);
+        }
+
+        internal ManagementObject(string sName, bool bByName)
+        {
+            msName = sName;
         }
 
         private void Load()

@@ -11,13 +11,14 @@ namespace CreatePS.Tests
 {
     public class ConvertToPSDirectMethodTests : IDisposable
     {
-        // The key path as SaveandUpdateDefaultPrinter writes it: Mono's registry caches each
-        // spelling of a path apart, so the tests read it the same way.
-        const string WindowsKey = "Software\\\\Microsoft\\\\Windows NT\\\\CurrentVersion\\\\Windows";
+        const string WindowsKey = @"Software\Microsoft\Windows NT\CurrentVersion\Windows";
         readonly string msOldDevice;
 
         public ConvertToPSDirectMethodTests()
         {
+            // Earlier PrinterSettings restore the default from their finalizers: let them run now.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             using (RegistryKey oKey = Registry.CurrentUser.CreateSubKey(WindowsKey))
                 msOldDevice = (string)oKey.GetValue("Device");
         }

@@ -115,19 +115,18 @@ namespace CreatePS
                                     {
                                         iRet = -1;
                                         rsErr = MsgManager.GetMessage("M_6038") + sConnectString;
-                                        // Returning early skips both CheckPs and the
-                                        // default-printer restore at the bottom. The finally block
-                                        // still quits AutoCAD.
-                                        return iRet;
+                                        // Leaving the switch skips CheckPs; the finally block quits
+                                        // AutoCAD and the default printer is restored below.
+                                        break;
                                     }
                                     objACADLink.CloseDocument(WrenchAutoCADLink.SaveMode.Abandon, ref sConnectString);
                                 }
                                 else
                                 {
                                     iRet = -1;
-                                    oErrLog.WriteErrorLogs(rsErr, "", "WrenchAutoCadLinks");
                                     rsErr = MsgManager.GetMessage("M_6038") + sConnectString;
-                                    return iRet;
+                                    oErrLog.WriteErrorLogs(rsErr, "", "WrenchAutoCadLinks");
+                                    break;
                                 }
                             }
                             else
@@ -135,7 +134,7 @@ namespace CreatePS
                                 iRet = -1;
                                 rsErr = MsgManager.GetMessage("M_5890") + sConnectString;
                                 oErrLog.WriteErrorLogs(rsErr, "", "WrenchAutoCadLinks");
-                                return iRet;
+                                break;
                             }
                             iRet = setPrintSettings.CheckPs(sPort, ref rsErr);
                         }
@@ -144,7 +143,7 @@ namespace CreatePS
                             iRet = -1;
                             oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "WrenchAutoCadLinks");
                             rsErr = ex.Message;
-                            return iRet;
+                            break;
                         }
                         finally
                         {
@@ -165,7 +164,7 @@ namespace CreatePS
                         Imagesprinting imagepro = new Imagesprinting();
                         iRet = imagepro.imageconvert(sInputFileName, sPrintDevise, sPort, ref sOutputFileName, ref rsErr);
                         if (iRet != 1)
-                            return iRet;
+                            break;
                         iRet = setPrintSettings.CheckPs(sPort, ref rsErr);
                         break;
                     case ".DOCX":
@@ -201,8 +200,8 @@ namespace CreatePS
                         break;
                 }
 
-                // This restore runs only on paths that reach the end of the switch. Early returns
-                // and exceptions leave sPrintDevise as the default printer.
+                // Every case leaves the switch to reach this restore. An exception caught below
+                // leaves sPrintDevise as the default printer.
                 setPrintSettings.SetAsDefaultPrinter(ref rsErr);
                 setPrintSettings = null;
             }
@@ -227,9 +226,9 @@ namespace CreatePS
             try
             {
                 string sFileExtension = Path.GetExtension(sInputFileName);
-                // Opens the file only to read its length. This throws if the file is missing or
-                // locked, and the outer catch reports that.
-                FileStream rdr = new FileStream(sInputFileName, FileMode.Open);
+                // Opens the file for reading only to read its length. This throws if the file is
+                // missing or locked, and the outer catch reports that.
+                FileStream rdr = new FileStream(sInputFileName, FileMode.Open, FileAccess.Read);
                 long lFileLength = rdr.Length;
                 rdr.Close();
                 // Files of exactly these two sizes are rejected with message M_6226 before any
@@ -280,12 +279,13 @@ namespace CreatePS
                     case ".DWG":
                         string sConnectString = string.Empty;
                         int istart = -1;
+                        bool bConnected = false;
                         WrenchAutoCADLink objACADLink = new WrenchAutoCADLink();
 
                         try
                         {
-                            // An AutoCAD instance that is already running is reused. A new one
-                            // starts only when connecting fails.
+                            // An AutoCAD instance that is already running is reused, and left
+                            // running. A new one starts only when connecting fails.
                             if (objACADLink.ConnectToAutoCAD(WrenchAutoCADLink.ShowMode.Visible, ref sConnectString) != WrenchAutoCADLink.ReturnCodes.Success)
                             {
                                 if (objACADLink.StartAutoCAD(WrenchAutoCADLink.ShowMode.Visible, ref sConnectString) == WrenchAutoCADLink.ReturnCodes.Success)
@@ -296,6 +296,7 @@ namespace CreatePS
                             else
                             {
                                 istart = 1;
+                                bConnected = true;
                             }
                             if (istart == 1)
                             {
@@ -310,7 +311,7 @@ namespace CreatePS
                                     {
                                         iRet = -1;
                                         rsErr = MsgManager.GetMessage("M_6038") + sConnectString;
-                                        return iRet;
+                                        break;
                                     }
                                     objACADLink.CloseDocument(WrenchAutoCADLink.SaveMode.Abandon, ref sConnectString);
                                 }
@@ -318,30 +319,31 @@ namespace CreatePS
                                 {
                                     iRet = -1;
                                     rsErr = MsgManager.GetMessage("M_6038") + sConnectString;
-                                    return iRet;
+                                    break;
                                 }
                             }
                             else
                             {
                                 iRet = -1;
                                 rsErr = MsgManager.GetMessage("M_5890") + sConnectString;
-                                return iRet;
+                                break;
                             }
                         }
                         catch (Exception ex)
                         {
                             iRet = -1;
                             rsErr = ex.Message;
-                            return iRet;
+                            break;
                         }
                         finally
                         {
-                            objACADLink.QuitApplication(ref rsErr);
+                            if (!bConnected)
+                                objACADLink.QuitApplication(ref rsErr);
                             objACADLink = null;
                         }
                         break;
                     // The break sits inside the try because a break in a case must leave the
-                    // switch. The catch returns instead.
+                    // switch. The catch breaks too.
                     case ".DGN":
                         try
                         {
@@ -353,14 +355,14 @@ namespace CreatePS
                         {
                             iRet = -1;
                             rsErr = ex.Message;
-                            return iRet;
+                            break;
                         }
                     case "IMAGE":
 
                         Imagesprinting objImgPrint = new Imagesprinting();
                         iRet = objImgPrint.imageconvert(sInputFileName, sPrintDevise, sPort, ref sOutputFileName, ref rsErr);
                         if (iRet != 1)
-                            return iRet;
+                            break;
                         break;
 
                     case ".MPP":

@@ -71,6 +71,11 @@ namespace CreatePS
         #region "Variables"
         private object moAcadApp = null;
         private object moActiveDoc = null;
+        /// <summary>
+        /// True while moAcadApp is an AutoCAD that was already running and that ConnectToAutoCAD
+        /// attached to: the batch methods leave it running.
+        /// </summary>
+        private bool mbAttached = false;
         private clsErrorLogs oErrLog = new clsErrorLogs();        
         #endregion
         private string sSheetSizeDesc = string.Empty;
@@ -104,6 +109,7 @@ namespace CreatePS
             {
                 //get existing address of AcadApplication
                 this.moAcadApp = Marshal.GetActiveObject("AutoCAD.Application");
+                this.mbAttached = true;
                 //If declared type is visible then show AutoCAD window else hide.               
                 if (viShowMode == ShowMode.Visible)
                 {
@@ -167,10 +173,11 @@ namespace CreatePS
                 if (this.moAcadApp == null)
                 {
                     object[] lsParameter = new object[1];
-                    lsParameter[0] = true;
+                    lsParameter[0] = viShowMode == ShowMode.Visible;
                     oErrLog.WriteErrorLogs("Entered(StartAutoCAD-0)", "ok", "WrenchAutoCadLinks.cs");
                     oErrLog.WriteErrorLogs("Entered(StartAutoCAD-1)", "ok", "WrenchAutoCadLinks.cs");
                     this.moAcadApp = Microsoft.VisualBasic.Interaction.CreateObject("AutoCAD.Application");
+                    this.mbAttached = false;
                     oErrLog.WriteErrorLogs("Entered(StartAutoCAD-2)", "ok", "WrenchAutoCadLinks.cs");
                     this.moAcadApp.GetType().InvokeMember("Visible", BindingFlags.SetProperty, null, this.moAcadApp, lsParameter);
                     oErrLog.WriteErrorLogs("Entered(StartAutoCAD-3)", "ok", "WrenchAutoCadLinks.cs");
@@ -2023,8 +2030,9 @@ namespace CreatePS
                     rsErr = WMsg.MsgManager.GetMessage("M_5818");
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                rsErr = e.Message;
             }
             return lRet;
         }
@@ -2737,7 +2745,7 @@ namespace CreatePS
                 // application object is already held.
                 if (this.ConnectToAutoCAD(ShowMode.Invisible, ref lsConnectErr) != ReturnCodes.Success && this.StartAutoCAD(ShowMode.Invisible, ref lsConnectErr) != ReturnCodes.Success)
                 {
-                    errMsg = WMsg.MsgManager.GetMessage("M_4191");
+                    rsErr = WMsg.MsgManager.GetMessage("M_4191");
                     liret = -1;
                 }
                 else if (moAcadApp == null)
@@ -2826,14 +2834,14 @@ namespace CreatePS
                 if (liDocumentopenFlag == 1)
                 {
                     lsParameter = new object[1];
-                    lsParameter[0] = true;
-                    // Close(true) saves the drawing on close.
+                    lsParameter[0] = false;
+                    // Close(false) closes the drawing without saving: validating only reads it.
                     this.moActiveDoc.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, this.moActiveDoc, lsParameter);
                 }
-                if (liAutoCADAppFlag == 1)
+                if (liAutoCADAppFlag == 1 && !this.mbAttached)
                 {
-                    // Quit runs whenever attach or start succeeded, including when the application
-                    // was already running before this call.
+                    // Quit runs for an application that this object started, not for one that
+                    // was already running and attached to.
                     this.moAcadApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, this.moAcadApp, null);
                     this.moAcadApp = null;
                     this.moActiveDoc = null;
@@ -2940,7 +2948,7 @@ namespace CreatePS
             {
                 if (this.ConnectToAutoCAD(ShowMode.Invisible, ref errMsg) != ReturnCodes.Success && this.StartAutoCAD(ShowMode.Invisible, ref errMsg) != ReturnCodes.Success)
                 {
-                    errMsg = WMsg.MsgManager.GetMessage("M_4191");
+                    rsErr = WMsg.MsgManager.GetMessage("M_4191");
                     liret = -1;
                 }
                 else if (moAcadApp == null)
@@ -2967,7 +2975,6 @@ namespace CreatePS
                         }
                         else
                         {
-                            liDocumentopenFlag = 1;
                             lsParameter = new object[1];
                             lsParameter[0] = vsSourceFilePath;
 
@@ -2979,6 +2986,7 @@ namespace CreatePS
                             else
                             {
                                 liret = 1;
+                                liDocumentopenFlag = 1;
 
                                 rowcount = roDsAutoCADFileData.Tables[0].Rows.Count;
                                 for (i = 0; i < rowcount; i++)
@@ -3026,13 +3034,19 @@ namespace CreatePS
                     lsParameter = new object[1];
                     lsParameter[0] = vsSourceFilePath;
                     // The drawing is written back to the short path it was opened from before
-                    // being closed.
+                    // being closed. A drawing that can't be written still gives its values.
                     this.moActiveDoc.GetType().InvokeMember("SaveAs", BindingFlags.InvokeMethod, null, this.moActiveDoc, lsParameter);
                     lsParameter = new object[1];
                     lsParameter[0] = true;
                     this.moActiveDoc.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, this.moActiveDoc, lsParameter);
                 }
-                if (liAutoCADAppFlag == 1)
+            }
+            catch
+            {
+            }
+            try
+            {
+                if (liAutoCADAppFlag == 1 && !this.mbAttached)
                 {
                     this.moAcadApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, this.moAcadApp, null);
                     this.moAcadApp = null;
@@ -3133,7 +3147,7 @@ namespace CreatePS
             {
                 if (this.ConnectToAutoCAD(ShowMode.Invisible, ref errMsg) != ReturnCodes.Success && this.StartAutoCAD(ShowMode.Invisible, ref errMsg) != ReturnCodes.Success)
                 {
-                    errMsg = WMsg.MsgManager.GetMessage("M_4191");
+                    rsErr = WMsg.MsgManager.GetMessage("M_4191");
                     liret = -1;
                 }
                 else
@@ -3156,7 +3170,6 @@ namespace CreatePS
                         }
                         else
                         {
-                            liDocumentopenFlag = 1;
                             lsParameter = new object[1];
                             lsParameter[0] = vsSourceFilePath;
 
@@ -3168,6 +3181,7 @@ namespace CreatePS
                             else
                             {
                                 liret = 1;
+                                liDocumentopenFlag = 1;
 
                                 rowcount = roDsAutoCADFileData.Tables[0].Rows.Count;
                                 for (i = 0; i < rowcount; i++)
@@ -3219,8 +3233,16 @@ namespace CreatePS
                     lsParameter[0] = true;
                     this.moActiveDoc.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, this.moActiveDoc, lsParameter);
                 }
-
-                if (liAutoCADAppFlag == 1)
+            }
+            catch (Exception e)
+            {
+                // The values were not written to the file.
+                rsErr = e.Message;
+                liResult = -1;
+            }
+            try
+            {
+                if (liAutoCADAppFlag == 1 && !this.mbAttached)
                 {
                     this.moAcadApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, this.moAcadApp, null);
                     this.moAcadApp = null;

@@ -185,6 +185,29 @@ namespace CreatePS.Tests
         }
 
         [Fact]
+        public void DataSetJobs_FailedOpenOrSave_KeepsTheFileAndQuits()
+        {
+            string sBad = Write("bad.dwg", "not a drawing"), sErr = string.Empty;
+            DataSet oData = Rows(new object[] { 0, "TITLE", "REV", "7" });
+            // The drawing that the link has open is not saved over the file that failed to open.
+            Assert.Equal(-1, Open(Drawing("a.dwg", Title)).AutoCAD_GetValues(sBad, ref oData, ref sErr));
+            Assert.Equal("not a drawing", File.ReadAllText(sBad));
+            Link oLink = new Link();
+            Assert.Equal(-1, oLink.AutoCAD_SetValues(sBad, ref oData, ref sErr));
+            Assert.Equal(Link.ReturnCodes.Failure, oLink.QuitApplication(ref sErr));
+            // A read-only drawing can't be saved: the values were not written. Its values can
+            // still be read, and AutoCAD is quit all the same.
+            string sReadOnly = Drawing("readonly.dwg", Title);
+            File.SetAttributes(sReadOnly, FileAttributes.ReadOnly);
+            sErr = string.Empty;
+            Assert.Equal(-1, new Link().AutoCAD_SetValues(sReadOnly, ref oData, ref sErr));
+            Assert.NotEmpty(sErr);
+            oLink = new Link();
+            Assert.Equal(1, oLink.AutoCAD_GetValues(sReadOnly, ref oData, ref sErr));
+            Assert.Equal(Link.ReturnCodes.Failure, oLink.QuitApplication(ref sErr));
+        }
+
+        [Fact]
         public void DataSetJobs_RejectMissingFilesOtherTypesAndEmptyData()
         {
             string sErr = string.Empty;

@@ -25,6 +25,19 @@ namespace CreatePS.Tests
             AssertRestored();
         }
 
+        [Theory]
+        [InlineData("bad.png")]
+        [InlineData("bad.dwg")]
+        public void FailedImagesAndDrawings_RestoreThePrinter(string sName)
+        {
+            string sInput = Write(sName, "neither a picture nor a drawing");
+            string sOutput = Path.Combine(Dir, "out.ps"), sErr = string.Empty;
+            Assert.Equal(-1, new CreateFile().ConvertFile(sInput, Device, Path.Combine(Dir, "port.ps"), ref sOutput, ref sErr));
+            AssertRestored();
+            Assert.Equal(-1, new CreateFile().PrintToDevice(sInput, Device, ref sErr));
+            AssertRestored();
+        }
+
         [Fact]
         public void ConvertFile_MissingPrinter_FailsBeforeTheDocument()
         {
@@ -75,8 +88,10 @@ namespace CreatePS.Tests
         [Fact]
         public void PrintToDevice_UnknownExtension_FailsAndRestoresPrinter()
         {
-            string sErr = string.Empty;
-            Assert.Equal(-1, new CreateFile().PrintToDevice(Write("a.xyz", "x"), Device, ref sErr));
+            string sErr = string.Empty, sFile = Write("a.xyz", "x");
+            // Another program that reads the file lets it be read, not written.
+            using (File.OpenRead(sFile))
+                Assert.Equal(-1, new CreateFile().PrintToDevice(sFile, Device, ref sErr));
             Assert.Equal(WMsg.MsgManager.GetMessage("M_7399"), sErr);
             AssertRestored();
         }

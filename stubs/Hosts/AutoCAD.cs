@@ -235,8 +235,14 @@ namespace Hosts
             return oDrawing;
         }
 
+        /// <summary>
+        /// Writes the drawing. A read-only file is not written over, as on Windows, where even an
+        /// administrator can't (root can here).
+        /// </summary>
         public void Save(string sFileName)
         {
+            if (File.Exists(sFileName) && new FileInfo(sFileName).IsReadOnly)
+                throw new COMException("The file is read-only: " + sFileName);
             XElement oRoot = new XElement("drawing");
             foreach (AcadLayout oLayout in Layouts.Where(l => l.Name != Model))
                 oRoot.Add(new XElement("layout", new XAttribute("name", oLayout.Name)));

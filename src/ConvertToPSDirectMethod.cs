@@ -112,8 +112,8 @@ namespace CreatePS
                     //Split the String Based on Quote
                     string[] strArray = Strings.Split(System.Convert.ToString(r2.GetValue(null)), "\"");
 
-                    //Gather the First Sub String
-                    if (strArray[0].Trim().Length > 0)
+                    //Gather the First Sub String; an empty command gives one empty string
+                    if (strArray[0].Trim().Length > 0 || strArray.Length == 1)
                     {
                         return strArray[0].Replace(" %1", "");
                     }
@@ -310,7 +310,8 @@ namespace CreatePS
 					                                  System.Reflection.Missing.Value}; 
                     moActiveProject = moProjectApp.GetType().InvokeMember("FileOpen", System.Reflection.BindingFlags.InvokeMethod, null, moProjectApp, targetParameters);
 
-                    if (moActiveProject != null)
+                    // FileOpen returns false for a file that could not be opened.
+                    if (Convert.ToBoolean(moActiveProject))
                         retCode = ReturnCodes.Success;
                     else
                         throw new Exception("Failed to open workbook.");
@@ -435,18 +436,25 @@ namespace CreatePS
 
         public bool iSpsCreated = false;
 
+        /// <summary>
+        /// True from this instance's switch of the default printer until it is restored.
+        /// </summary>
+        private bool bPrinterSwitched = false;
+
         public PrinterSettings()
         {
             InitializeComponent();
         }
         /// <summary>
-        /// Restores the previous default printer when the object is collected. This runs on the
-        /// finalizer thread at an unpredictable time.
+        /// Restores the previous default printer when the object is collected, if this instance
+        /// switched it and did not restore it. This runs on the finalizer thread at an
+        /// unpredictable time.
         /// </summary>
         ~PrinterSettings()
         {
             string rsErr = string.Empty;
-            SetAsDefaultPrinter(ref rsErr);
+            if (bPrinterSwitched)
+                SetAsDefaultPrinter(ref rsErr);
         }
 
         /// <summary>
@@ -522,6 +530,7 @@ namespace CreatePS
                         // Put commits the changed properties. Without it the port change would not
                         // be saved.
                         myPrinter.Put();
+                        bPrinterSwitched = true;
                     }
                 }
                 else
@@ -596,6 +605,7 @@ namespace CreatePS
                     }
                     // Returns 1 once every step completes, whatever ReturnValue reported.
                     printerSetcode = 1;
+                    bPrinterSwitched = false;
                 }
             }
             catch (Exception ex)
@@ -649,6 +659,7 @@ namespace CreatePS
                             myPrinter.SetPropertyValue("PortName", sport);
                         }
                         myPrinter.Put();
+                        bPrinterSwitched = true;
                     }
 
                 }
@@ -757,7 +768,9 @@ namespace CreatePS
                             }
                             catch
                             {
-
+                                // Messages are pumped while the file stays locked, so the timer
+                                // can tick.
+                                System.Windows.Forms.Application.DoEvents();
                             }
                         }
                         try

@@ -30,8 +30,8 @@ namespace CreatePS
                 oArgs = new object[] { sInputFileName, sPort, "" };
                 oMSObject.GetType().InvokeMember("GetPSFile", System.Reflection.BindingFlags.InvokeMethod, null, oMSObject, oArgs);
 
-                // Releasing here is skipped when either call throws, so a failed job leaves the
-                // COM object to the finalizer. An object that is not a COM object is not released.
+                // A failed job releases the object in the catch below. An object that is not a
+                // COM object is not released.
                 if (Marshal.IsComObject(oMSObject))
                     Marshal.ReleaseComObject(oMSObject);
                 iRet = 1;
@@ -41,6 +41,8 @@ namespace CreatePS
                 oErrLog.WriteErrorLogs(Ex.Message, Ex.ToString(), "MicroStation");
                 iRet = -1;
                 rsErr = Ex.Message;
+                if (oMSObject != null && Marshal.IsComObject(oMSObject))
+                    Marshal.ReleaseComObject(oMSObject);
 
                 return iRet;
             }
@@ -78,6 +80,8 @@ namespace CreatePS
                 oErrLog.WriteErrorLogs(Ex.Message, Ex.ToString(), "MicroStation");
                 iRet = -1;
                 rsErr = Ex.Message;
+                if (oMSObject != null && Marshal.IsComObject(oMSObject))
+                    Marshal.ReleaseComObject(oMSObject);
 
                 return iRet;
             }

@@ -48,7 +48,7 @@ namespace CreatePS
 
                 //opening workbook
                 oActiveWorkBook = null;
-                // A missing file leaves iRet at 0 with no message, and Excel is left running.
+                // A missing file fails with a message; Excel is quit below.
                 if (File.Exists(sFile))
                 {
                     oWorkBooks = oExcelApp.GetType().InvokeMember("Workbooks", BindingFlags.GetProperty, null, oExcelApp, null);
@@ -64,7 +64,7 @@ namespace CreatePS
 
                         // Eight slots map positionally to PrintOut's parameters, in the order
                         // From, To, Copies, Preview, ActivePrinter, PrintToFile, Collate,
-                        // PrToFileName. oParms[7] stays null.
+                        // PrToFileName. Only a port is printed to as a file, the file sPort.
                         Object[] oParms = new Object[8];
 
                         oParms[0] = 1;                      //From
@@ -72,21 +72,25 @@ namespace CreatePS
                         oParms[2] = 1;                      //Copies
                         oParms[3] = false;                  //Preview
                         oParms[4] = sPrintDevise;           //Active Printer
-                        oParms[5] = true;                   //Print To File
+                        oParms[5] = sPort != string.Empty;  //Print To File
                         // Although labelled PrToFileName, this slot is Collate by position.
                         oParms[6] = false;                  //PrToFileName   
+                        if (sPort != string.Empty)
+                            oParms[7] = sPort;              //PrToFileName
 
                         oExWorkSheets = oActiveWorkBook.GetType().InvokeMember("Worksheets", BindingFlags.GetProperty, null, oActiveWorkBook, null);
 
                         try
                         {
-                            // Printing errors are swallowed, so the method still reports 1 when
-                            // nothing printed.
+                            // A printing error is reported; the workbook is still closed and
+                            // Excel quit.
                             oExWorkSheets.GetType().InvokeMember("PrintOut", BindingFlags.InvokeMethod, null, oExWorkSheets, oParms);
                         }
 
-                        catch
+                        catch (Exception ex)
                         {
+                            rsErr = ex.Message;
+                            iRet = -1;
                         }
 
 
@@ -98,7 +102,8 @@ namespace CreatePS
                         oExcelApp = null;
                         oExcelType = null;
 
-                        iRet = 1;
+                        if (iRet != -1)
+                            iRet = 1;
                     }
                     else
                     {
@@ -107,12 +112,31 @@ namespace CreatePS
                         oErrLog.WriteErrorLogs("Failed to open workBook", "Failed to open workBook", "PrintExcell.cs");
                     }
                 }
+                else
+                {
+                    rsErr = WMsg.MsgManager.GetMessage("M_6955");
+                    iRet = -1;
+                }
             }
-            catch (NullReferenceException ex)
+            catch (Exception ex)
             {
                 oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintExcell.cs");
                 rsErr = ex.Message;
                 iRet = -1;
+            }
+            finally
+            {
+                // Excel is still held here when the file was missing or a call threw.
+                if (oExcelApp != null)
+                {
+                    try
+                    {
+                        oExcelApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, oExcelApp, null);
+                    }
+                    catch
+                    {
+                    }
+                }
             }
 
             return iRet;

@@ -73,8 +73,8 @@ namespace CreatePS
                 moActiveDoc = null;
                 if (moWordApp != null)
                 {
-                    // A missing file or a failed Open only sets rsErr. Control still reaches
-                    // PrintOut, which runs on whatever document Word has active.
+                    // A missing file or a failed Open sets rsErr and leaves moActiveDoc null, so
+                    // nothing is printed and Failure is returned once Word has quit.
                     if (File.Exists(sInputFileName))
                     {
 
@@ -112,20 +112,23 @@ namespace CreatePS
             //Printing the file to the given printer with the Word API.
             try
             {
-                if (moWordApp != null)
+                if (moActiveDoc != null)
                 {
 
                     //this is used to pass the Empty Values in instead of default arguments.as C# does not have the pptional parameters 
                     object oMissing = System.Reflection.Missing.Value;
 
-                    // Only the fourteenth positional argument is filled, the printer name. The
-                    // others are Missing so Word uses its defaults.
-                    object[] oArgs = { oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, sPrintDevise, oMissing, oMissing, oMissing, oMissing, oMissing };
+                    // Word prints to its ActivePrinter property; the PrintOut argument of that name
+                    // is not used on Windows.
+                    moWordApp.GetType().InvokeMember("ActivePrinter", BindingFlags.SetProperty, null, moWordApp, new object[] { sPrintDevise });
+                    // Background is false, so PrintOut returns once the job is spooled and the Quit
+                    // below cannot cancel it. The fourteenth positional argument is the printer
+                    // name. The others are Missing so Word uses its defaults.
+                    object[] oArgs = { false, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, sPrintDevise, oMissing, oMissing, oMissing, oMissing, oMissing };
 
                     moWordApp.GetType().InvokeMember("PrintOut", BindingFlags.InvokeMethod, null, moWordApp, oArgs);
 
-                    // This Success overwrites any failure from the open step, so the result
-                    // reflects only whether PrintOut threw.
+                    // Reached only when the document was opened.
                     iRet = PrintWord.ReturnCodes.Success;
                 }
             }
@@ -146,9 +149,9 @@ namespace CreatePS
                     oActivePath = moActiveDoc.GetType().InvokeMember("Path", BindingFlags.GetProperty, null, moActiveDoc, null);
                     if ((oActivePath != null) && (oActivePath.ToString() != string.Empty))
                     {
-                        // True asks Word to save changes on close. A document without a path,
-                        // which was never saved, is left open.
-                        object[] oArgs = { true };
+                        // False closes without saving, so the source file is left as it was. A
+                        // document without a path, which was never saved, is left open.
+                        object[] oArgs = { false };
                         moActiveDoc.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, moActiveDoc, oArgs);
                         iRet = PrintWord.ReturnCodes.Success;
                     }
@@ -174,7 +177,8 @@ namespace CreatePS
                 if (moWordApp != null)
                 {
                     moWordApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, moWordApp, null);
-                    iRet = PrintWord.ReturnCodes.Success;
+                    // Failure when no document was opened, so nothing was printed.
+                    iRet = moActiveDoc != null ? PrintWord.ReturnCodes.Success : PrintWord.ReturnCodes.Failure;
                     moWordApp = null;
                     moActiveDoc = null;
                     // Forces collection so the released COM wrappers free their references and the

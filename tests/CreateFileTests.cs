@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace CreatePS.Tests
@@ -54,6 +56,11 @@ namespace CreatePS.Tests
             string sErr = string.Empty;
             Assert.NotEqual(-1, oSettings.SetAsDefaultPrinter(Device, "/tmp/switched.ps", ref sErr));
             Assert.Equal(Device + ",winspool,/tmp/switched.ps", DefaultPrinter());
+            // Other instances, collected meanwhile, leave the switched printer alone.
+            Unused();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Equal(Device + ",winspool,/tmp/switched.ps", DefaultPrinter());
             Assert.Equal(1, oSettings.SetAsDefaultPrinter(ref sErr));
             AssertRestored();
 
@@ -61,6 +68,13 @@ namespace CreatePS.Tests
             Assert.StartsWith(Device + ",", DefaultPrinter());
             Assert.Equal(-1, oSettings.SetAsDefaultPrinterForDevice("NoSuchPrinter", "", ref sErr));
             Assert.StartsWith(WMsg.MsgManager.GetMessage("M_7083"), sErr);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void Unused()
+        {
+            for (int i = 0; i < 10; i++)
+                new PrinterSettings();
         }
 
         [Fact]

@@ -34,6 +34,16 @@ namespace CreatePS.Tests
         }
 
         [Fact]
+        public void PrintToDevice_WorkbookThatFailsToPrint_Fails()
+        {
+            string sErr = string.Empty;
+            SetPort(Device, Path.Combine(Dir, "no-such-folder", "device.ps"));
+            Assert.Equal(-1, new CreateFile().PrintToDevice(Write("budget.xls", "x"), Device, ref sErr));
+            Assert.NotEmpty(sErr);
+            Assert.Equal(Other + ",winspool,LPT2:", DefaultPrinter());
+        }
+
+        [Fact]
         public void MissingDocuments_FailWithoutWaitingForOutput()
         {
             string sMissing = Path.Combine(Dir, "missing.dgn"), sErr = string.Empty;

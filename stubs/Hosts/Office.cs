@@ -81,7 +81,13 @@ namespace Hosts
         }
 
         /// <summary>
-        /// Prints the open document to the default printer, as Word prints to its active printer.
+        /// The printer that PrintOut prints to; the default printer until it is set.
+        /// </summary>
+        public string ActivePrinter { get; set; }
+
+        /// <summary>
+        /// Prints the open document to ActivePrinter. As in Word, PrintOut's own ActivePrinter
+        /// argument is not used.
         /// </summary>
         public void PrintOut(object Background = null, object Append = null, object Range = null, object OutputFileName = null,
             object From = null, object To = null, object Item = null, object Copies = null, object Pages = null,
@@ -91,7 +97,7 @@ namespace Hosts
         {
             if (moActive == null)
                 throw new COMException("This command is not available because no document is open.");
-            Spooler.Print(null, Path.GetFileName(moActive.FullName), moActive.Lines);
+            Spooler.Print(this.ActivePrinter, Path.GetFileName(moActive.FullName), moActive.Lines);
         }
 
         public void Quit()

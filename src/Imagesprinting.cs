@@ -22,9 +22,10 @@ namespace CreatePS
                 // The PrintPage handler takes the path from this field because the event carries
                 // no file name.
                 sPrintFile = sInputFileName;
-                // This image object is never drawn or disposed, so the file stays locked until the
-                // GC runs.
+                // The image is only loaded, which fails for a file that is not an image, and
+                // disposed at once so the file is not held.
                 Image img = Image.FromFile(sInputFileName);
+                img.Dispose();
                 PrintDocument doc = new PrintDocument();
                 doc.PrintPage += new PrintPageEventHandler(printDoc_PrintPage);
                 doc.PrinterSettings.PrinterName = sPrintDevise;
@@ -56,6 +57,7 @@ namespace CreatePS
             Image img = Image.FromFile(sPrintFile);
             Point pt = new Point(0, 0);
             e.Graphics.DrawImage(img, 0, 0, img.Width, img.Height);
+            img.Dispose();
         }
 
     }

@@ -23,6 +23,7 @@ namespace CreatePS
                 Process pro = new Process();
                 pro.StartInfo = info;
                 pro.Start();
+                pro.Dispose();
 
                 iRet = 1;
             }

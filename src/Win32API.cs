@@ -11,7 +11,7 @@ namespace  CreatePS
     {
 
         [DllImport ("kernel32.Dll")]
-        public static extern long  GetShortPathName(string  lpszLongPath, StringBuilder lpszShortPath, long  cchBuffer);
+        public static extern uint  GetShortPathName(string  lpszLongPath, StringBuilder lpszShortPath, uint  cchBuffer);
 
     }
     #endregion

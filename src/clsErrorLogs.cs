@@ -43,12 +43,18 @@ namespace CreatePS
             {
                 sFile = Application.StartupPath + "\\" + sFiletime + "_" + "PDF_FORCECREATOR_" + sFormName + "_ErrorLog.txt";
             }
-            if (!File.Exists(sFile))
+            try
             {
-                // Not wrapped in try, so a failure to create the file escapes to the caller's
-                // catch block.
-                StreamWriter objFile = new StreamWriter(sFile);
-                objFile.Close();
+                if (!File.Exists(sFile))
+                {
+                    // A file that can't be created here fails the append below, which is caught:
+                    // logging never throws into the caller.
+                    StreamWriter objFile = new StreamWriter(sFile);
+                    objFile.Close();
+                }
+            }
+            catch
+            {
             }
 
             string sMachineName = System.Environment.MachineName.ToString();
@@ -68,14 +74,14 @@ namespace CreatePS
             try
             {
                 buffer = new byte[0];
-                // ASCII turns non-ASCII characters into '?', one byte each, so the byte count
-                // equals sErrMessage.Length.
+                // ASCII turns non-ASCII characters into '?'; a surrogate pair gives one byte, so
+                // the byte count can be less than sErrMessage.Length.
                 buffer = System.Text.Encoding.ASCII.GetBytes(sErrMessage);
                 objFilestream = new FileStream(strFile, FileMode.Append, FileAccess.Write);
 
                 if (objFilestream.CanWrite)
                 {
-                    objFilestream.Write(buffer, 0, sErrMessage.Length);
+                    objFilestream.Write(buffer, 0, buffer.Length);
                     return;
                 }
                 else

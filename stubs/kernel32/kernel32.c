@@ -4,7 +4,7 @@
 #include <string.h>
 #include <sys/stat.h>
 
-long GetShortPathName(const char *lpszLongPath, char *lpszShortPath, long cchBuffer)
+unsigned int GetShortPathName(const char *lpszLongPath, char *lpszShortPath, unsigned int cchBuffer)
 {
     struct stat st;
     size_t len;
@@ -13,8 +13,8 @@ long GetShortPathName(const char *lpszLongPath, char *lpszShortPath, long cchBuf
         return 0;
     len = strlen(lpszLongPath);
     /* As on Windows: a buffer too small gets nothing, and the size it needs is returned. */
-    if (lpszShortPath == NULL || cchBuffer <= 0 || (long)len + 1 > cchBuffer)
-        return (long)len + 1;
+    if (lpszShortPath == NULL || cchBuffer == 0 || len + 1 > cchBuffer)
+        return (unsigned int)len + 1;
     memcpy(lpszShortPath, lpszLongPath, len + 1);
-    return (long)len;
+    return (unsigned int)len;
 }

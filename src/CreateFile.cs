@@ -361,8 +361,6 @@ namespace CreatePS
 
                         Imagesprinting objImgPrint = new Imagesprinting();
                         iRet = objImgPrint.imageconvert(sInputFileName, sPrintDevise, sPort, ref sOutputFileName, ref rsErr);
-                        if (iRet != 1)
-                            break;
                         break;
 
                     case ".MPP":

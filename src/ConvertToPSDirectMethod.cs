@@ -191,7 +191,6 @@ namespace CreatePS
 
             if (Program_Path != "")
             {
-                string Output_File_Name = System.IO.Path.GetFileNameWithoutExtension(strFilePath);
                 new ConvertToPSDirectMethod().PrintToAdobePDF(strFilePath);
             }
         }

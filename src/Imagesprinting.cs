@@ -55,7 +55,6 @@ namespace CreatePS
         void printDoc_PrintPage(object sender, PrintPageEventArgs e)
         {
             Image img = Image.FromFile(sPrintFile);
-            Point pt = new Point(0, 0);
             e.Graphics.DrawImage(img, 0, 0, img.Width, img.Height);
             img.Dispose();
         }

@@ -15,7 +15,6 @@ namespace CreatePS
         {
             int iRet = -1;
             object[] oArgs;
-            Type oMSType;
             object oMSObject = null;
 
             try
@@ -57,7 +56,6 @@ namespace CreatePS
         {
             int iRet = -1;
             object[] oArgs;
-            Type oMSType;
             object oMSObject = null;
 
             try

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
@@ -23,7 +22,6 @@ namespace CreatePS
 
             clsErrorLogs oErrLog = new clsErrorLogs();
             int iRet = 0;
-            Type oExcelType = null;
             object oExcelApp = null;
             object oActiveWorkBook = null;
             object oExWorkSheets = null;
@@ -32,8 +30,6 @@ namespace CreatePS
 
 
             string sFile = sInputFileName;
-
-            object oExMissing = System.Reflection.Missing.Value;
             try
             {
 
@@ -60,8 +56,6 @@ namespace CreatePS
                     oExcelApp.GetType().InvokeMember("Visible", BindingFlags.SetProperty, null, oExcelApp, oArgs);
                     if (oExcelApp != null)
                     {
-                        oArgs = new object[] { sFile };
-
                         // Eight slots map positionally to PrintOut's parameters, in the order
                         // From, To, Copies, Preview, ActivePrinter, PrintToFile, Collate,
                         // PrToFileName. Only a port is printed to as a file, the file sPort.
@@ -97,10 +91,8 @@ namespace CreatePS
                         object[] Parm = { false };
                         // False closes the workbook without saving changes.
                         oActiveWorkBook.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, oActiveWorkBook, Parm);
-                        Parm = new object[] { 0 };
                         oExcelApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, oExcelApp, null);
                         oExcelApp = null;
-                        oExcelType = null;
 
                         if (iRet != -1)
                             iRet = 1;

@@ -27,7 +27,6 @@ namespace CreatePS
 
         private object moWordApp;
         private object moActiveDoc;
-        private object moDocuments;
         /// <summary>
         /// Opens the document in a visible Word, prints it with PrintOut to sPrintDevise, closes it
         /// and quits Word. Returns Success only if each step up to the printing succeeds.

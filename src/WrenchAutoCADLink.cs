@@ -306,7 +306,6 @@ namespace CreatePS
                                                         lAttribCount = Convert.ToInt32(ltemp);
                                                         for (j = 0; j < lAttribCount; j++)
                                                         {
-                                                            lsParameter[0] = j;
                                                             ltemp = lsAttribs[j].GetType().InvokeMember("TagString", BindingFlags.GetProperty, null, lsAttribs[j], null);
                                                             if (ltemp != null)
                                                             {
@@ -403,7 +402,6 @@ namespace CreatePS
                                                             lAttribCount = Convert.ToInt32(ltemp);
                                                             for (j = 0; j < lAttribCount; j++)
                                                             {
-                                                                lsParameter[0] = j;
                                                                 ltemp = lsAttribs[j].GetType().InvokeMember("TagString", BindingFlags.GetProperty, null, lsAttribs[j], null);
                                                                 if (ltemp != null)
                                                                 {
@@ -494,7 +492,6 @@ namespace CreatePS
                                                         lAttribCount = Convert.ToInt32(ltemp);
                                                         for (j = 0; j < lAttribCount; j++)
                                                         {
-                                                            lsParameter[0] = j;
                                                             ltemp = lsAttribs[j].GetType().InvokeMember("TagString", BindingFlags.GetProperty, null, lsAttribs[j], null);
                                                             if (ltemp != null)
                                                             {
@@ -606,11 +603,9 @@ namespace CreatePS
             object ltemp = null;
             object Item = null;
             object oModelspace = null;
-            string lsTagString = string.Empty;
             int i, j;
             int lBlockCount = 0;
             int lAttribCount = 0;
-            string lsValue = string.Empty;
             try
             {
                 if (this.moAcadApp != null && this.moActiveDoc != null)
@@ -653,21 +648,12 @@ namespace CreatePS
                                                             lAttribCount = Convert.ToInt32(ltemp);
                                                             for (j = 0; j < lAttribCount; j++)
                                                             {
-                                                                lsParameter[0] = j;
                                                                 ltemp = lsAttribs[j].GetType().InvokeMember("TagString", BindingFlags.GetProperty, null, lsAttribs[j], null);
                                                                 if (ltemp != null)
                                                                 {
                                                                     if (ltemp.ToString().Trim().ToUpper() == vsAttrib.Trim().ToUpper())
                                                                     {
                                                                         ltemp = lsAttribs[j].GetType().InvokeMember("TextString", BindingFlags.GetProperty, null, lsAttribs[j], null);
-                                                                        if (ltemp != null)
-                                                                        {
-                                                                            ltemp.ToString();
-                                                                        }
-                                                                        else
-                                                                        {
-                                                                            lsValue = string.Empty;
-                                                                        }
                                                                         lRet = ReturnCodes.Success;
                                                                     }
                                                                 }
@@ -701,11 +687,9 @@ namespace CreatePS
             object ltemp = null;
             object Item = null;
             object oModelspace = null;
-            string lsTagString = string.Empty;
             int i, j;
             int lBlockCount = 0;
             int lAttribCount = 0;
-            string lsValue = string.Empty;
             try
             {
                 if (this.moAcadApp != null && this.moActiveDoc != null)
@@ -742,21 +726,12 @@ namespace CreatePS
                                                         lAttribCount = Convert.ToInt32(ltemp);
                                                         for (j = 0; j < lAttribCount; j++)
                                                         {
-                                                            lsParameter[0] = j;
                                                             ltemp = lsAttribs[j].GetType().InvokeMember("TagString", BindingFlags.GetProperty, null, lsAttribs[j], null);
                                                             if (ltemp != null)
                                                             {
                                                                 if (ltemp.ToString().Trim().ToUpper() == vsAttrib.Trim().ToUpper())
                                                                 {
                                                                     ltemp = lsAttribs[j].GetType().InvokeMember("TextString", BindingFlags.GetProperty, null, lsAttribs[j], null);
-                                                                    if (ltemp != null)
-                                                                    {
-                                                                        ltemp.ToString();
-                                                                    }
-                                                                    else
-                                                                    {
-                                                                        lsValue = string.Empty;
-                                                                    }
                                                                     lRet = ReturnCodes.Success;
                                                                 }
                                                             }
@@ -1211,7 +1186,6 @@ namespace CreatePS
         {
             ReturnCodes lRet = ReturnCodes.Failure;
             object[] lsParameter;
-            object ltemp = null;
             object oSelectionSets = null;
             rsValue = string.Empty;
             try
@@ -1235,10 +1209,6 @@ namespace CreatePS
                             lsParameter[3] = Type.Missing;
                             lsParameter[4] = Type.Missing;
                             oSelectionSets.GetType().InvokeMember("Select", BindingFlags.InvokeMethod, null, oSelectionSets, lsParameter);
-                            if (ltemp != null)
-                            {
-                                int lCount = Convert.ToInt32(ltemp);
-                            }
                         }
                     }
                 }
@@ -1463,7 +1433,6 @@ namespace CreatePS
         {
             object[] Atts = null;
             int i, j;
-            object[] lsParameter = new object[1];
             object loTemp = null;
             ReturnCodes lRet = ReturnCodes.Failure;
             int liFound = 0;
@@ -1477,7 +1446,6 @@ namespace CreatePS
                         i = Convert.ToInt32(loTemp);
                         for (j = 0; j < i; j++)
                         {
-                            lsParameter[0] = j;
                             loTemp = Atts[j].GetType().InvokeMember("TagString", BindingFlags.GetProperty, null, Atts[j], null);
                             if (loTemp != null)
                             {
@@ -1505,7 +1473,6 @@ namespace CreatePS
 
             }
             Atts = null;
-            lsParameter = null;
             loTemp = null;
             return lRet;
         }
@@ -1725,7 +1692,6 @@ namespace CreatePS
         {
             int liret = -1;
             object[] lsParameter;
-            object[] lsParameter1 = new object[1];
             object oSelectionSets = null;
             object oCount = null;
             object oBlock = null;
@@ -1748,7 +1714,6 @@ namespace CreatePS
                         if (oSelectionSets != null)
                         {
                             oSelectionSets = oSelectionSets.GetType().InvokeMember("Add", BindingFlags.InvokeMethod, null, oSelectionSets, lsParameter);
-                            lsParameter1[0] = 1;
                             lsParameter = null;
                             lsParameter = new object[5];
                             lsParameter[0] = SelectionMode.acSelectionSetAll;
@@ -3359,7 +3324,6 @@ namespace CreatePS
                                                             lAttribCount = Convert.ToInt32(ltemp);
                                                             for (j = 0; j < lAttribCount; j++)
                                                             {
-                                                                lsParameter[0] = j;
                                                                 ltemp = lsAttribs[j].GetType().InvokeMember("TagString", BindingFlags.GetProperty, null, lsAttribs[j], null);
                                                                 if (ltemp != null)
                                                                 {

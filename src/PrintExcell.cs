@@ -29,7 +29,6 @@ namespace CreatePS
             object oWorkBooks;
 
 
-            string sFile = sInputFileName;
             try
             {
 
@@ -45,10 +44,10 @@ namespace CreatePS
                 //opening workbook
                 oActiveWorkBook = null;
                 // A missing file fails with a message; Excel is quit below.
-                if (File.Exists(sFile))
+                if (File.Exists(sInputFileName))
                 {
                     oWorkBooks = oExcelApp.GetType().InvokeMember("Workbooks", BindingFlags.GetProperty, null, oExcelApp, null);
-                    object[] oArgs = { sFile };
+                    object[] oArgs = { sInputFileName };
 
 
                     oActiveWorkBook = oWorkBooks.GetType().InvokeMember("Open", BindingFlags.InvokeMethod, null, oWorkBooks, oArgs);

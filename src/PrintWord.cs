@@ -31,10 +31,10 @@ namespace CreatePS
         /// Opens the document in a visible Word, prints it with PrintOut to sPrintDevise, closes it
         /// and quits Word. Returns Success only if each step up to the printing succeeds.
         /// </summary>
-        public PrintWord.ReturnCodes ConvertWordToPS(string sInputFileName, string sPrintDevise, string sPort, ref string sOutputFileName, ref string rsErr)
+        public ReturnCodes ConvertWordToPS(string sInputFileName, string sPrintDevise, string sPort, ref string sOutputFileName, ref string rsErr)
         {
 
-            PrintWord.ReturnCodes iRet = PrintWord.ReturnCodes.Failure;
+            ReturnCodes iRet = ReturnCodes.Failure;
 
 
             //opening word
@@ -52,16 +52,16 @@ namespace CreatePS
                 // opened.
                 moWordApp.GetType().InvokeMember("Visible", BindingFlags.SetProperty, null, moWordApp, oArgs);
 
-                iRet = PrintWord.ReturnCodes.Success;
+                iRet = ReturnCodes.Success;
             }
             catch (Exception ex)
             {
                 oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintWord");
                 rsErr = ex.Message;
-                iRet = PrintWord.ReturnCodes.Failure;
+                iRet = ReturnCodes.Failure;
             }
 
-            if (iRet != PrintWord.ReturnCodes.Success)
+            if (iRet != ReturnCodes.Success)
                 return iRet;
 
             //opening document
@@ -83,7 +83,7 @@ namespace CreatePS
                         moActiveDoc = oDocs.GetType().InvokeMember("Open", BindingFlags.InvokeMethod, null, oDocs, oArgs);
                         if (moActiveDoc != null)
                         {
-                            iRet = PrintWord.ReturnCodes.Success;
+                            iRet = ReturnCodes.Success;
                         }
                         else
                         {
@@ -128,7 +128,7 @@ namespace CreatePS
                     moWordApp.GetType().InvokeMember("PrintOut", BindingFlags.InvokeMethod, null, moWordApp, oArgs);
 
                     // Reached only when the document was opened.
-                    iRet = PrintWord.ReturnCodes.Success;
+                    iRet = ReturnCodes.Success;
                 }
             }
             catch (Exception ex)
@@ -136,7 +136,7 @@ namespace CreatePS
                 oErrLog.WriteErrorLogs(ex.Message, ex.ToString(), "PrintWord");
                 rsErr = ex.Message;
             }
-            if (iRet != PrintWord.ReturnCodes.Success)
+            if (iRet != ReturnCodes.Success)
                 return iRet;
 
             //Closing the docs that are opened while Printing Process
@@ -152,7 +152,7 @@ namespace CreatePS
                         // document without a path, which was never saved, is left open.
                         object[] oArgs = { false };
                         moActiveDoc.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, moActiveDoc, oArgs);
-                        iRet = PrintWord.ReturnCodes.Success;
+                        iRet = ReturnCodes.Success;
                     }
                     else
                     {
@@ -177,7 +177,7 @@ namespace CreatePS
                 {
                     moWordApp.GetType().InvokeMember("Quit", BindingFlags.InvokeMethod, null, moWordApp, null);
                     // Failure when no document was opened, so nothing was printed.
-                    iRet = moActiveDoc != null ? PrintWord.ReturnCodes.Success : PrintWord.ReturnCodes.Failure;
+                    iRet = moActiveDoc != null ? ReturnCodes.Success : ReturnCodes.Failure;
                     moWordApp = null;
                     moActiveDoc = null;
                     // Forces collection so the released COM wrappers free their references and the

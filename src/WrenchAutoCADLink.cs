@@ -215,7 +215,6 @@ namespace CreatePS
                             // apply.
                             lsParameter[1] = Missing.Value;
                             lsParameter[2] = Missing.Value;
-                            lsParameter[0] = vsPath;
                             this.moActiveDoc = oDocs.GetType().InvokeMember("Open", BindingFlags.InvokeMethod, null, oDocs, lsParameter);
                             if (this.moActiveDoc != null)
                             {
@@ -280,7 +279,6 @@ namespace CreatePS
                             lBlockCount = Convert.ToInt32(ltemp);
                             if (lBlockCount > 0)
                             {
-                                lsParameter = null;
                                 lsParameter = new object[1];
                                 for (i = 0; i < lBlockCount; i++)
                                 {
@@ -300,7 +298,7 @@ namespace CreatePS
                                                 object[] lsAttribs = (object[])Item.GetType().InvokeMember("GetAttributes", BindingFlags.InvokeMethod, null, Item, null);
                                                 if (lsAttribs != null)
                                                 {
-                                                    ltemp = lsAttribs.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, lsAttribs, null);
+                                                    ltemp = lsAttribs.Length;
                                                     if (ltemp != null)
                                                     {
                                                         lAttribCount = Convert.ToInt32(ltemp);
@@ -373,7 +371,6 @@ namespace CreatePS
                             lBlockCount = Convert.ToInt32(ltemp);
                             if (lBlockCount > 0)
                             {
-                                lsParameter = null;
                                 lsParameter = new object[1];
                                 for (i = 0; i < lBlockCount; i++)
                                 {
@@ -396,7 +393,7 @@ namespace CreatePS
                                                     object[] lsAttribs = (object[])lblock.GetType().InvokeMember("GetAttributes", BindingFlags.InvokeMethod, null, lblock, null);
                                                     if (lsAttribs != null)
                                                     {
-                                                        ltemp = lsAttribs.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, lsAttribs, null);
+                                                        ltemp = lsAttribs.Length;
                                                         if (ltemp != null)
                                                         {
                                                             lAttribCount = Convert.ToInt32(ltemp);
@@ -469,7 +466,6 @@ namespace CreatePS
                             lBlockCount = Convert.ToInt32(ltemp);
                             if (lBlockCount > 0)
                             {
-                                lsParameter = null;
                                 lsParameter = new object[1];
                                 for (i = 0; i < lBlockCount; i++)
                                 {
@@ -486,7 +482,7 @@ namespace CreatePS
                                                 object[] lsAttribs = (object[])Item.GetType().InvokeMember("GetAttributes", BindingFlags.InvokeMethod, null, Item, null);
                                                 if (lsAttribs != null)
                                                 {
-                                                    ltemp = lsAttribs.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, lsAttribs, null);
+                                                    ltemp = lsAttribs.Length;
                                                     if (ltemp != null)
                                                     {
                                                         lAttribCount = Convert.ToInt32(ltemp);
@@ -619,7 +615,6 @@ namespace CreatePS
                             lBlockCount = Convert.ToInt32(ltemp);
                             if (lBlockCount > 0)
                             {
-                                lsParameter = null;
                                 lsParameter = new object[1];
                                 for (i = 0; i < lBlockCount; i++)
                                 {
@@ -642,7 +637,7 @@ namespace CreatePS
                                                     object[] lsAttribs = (object[])Item.GetType().InvokeMember("GetAttributes", BindingFlags.InvokeMethod, null, Item, null);
                                                     if (lsAttribs != null)
                                                     {
-                                                        ltemp = lsAttribs.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, lsAttribs, null);
+                                                        ltemp = lsAttribs.Length;
                                                         if (ltemp != null)
                                                         {
                                                             lAttribCount = Convert.ToInt32(ltemp);
@@ -703,7 +698,6 @@ namespace CreatePS
                             lBlockCount = Convert.ToInt32(ltemp);
                             if (lBlockCount > 0)
                             {
-                                lsParameter = null;
                                 lsParameter = new object[1];
                                 for (i = 0; i < lBlockCount; i++)
                                 {
@@ -720,7 +714,7 @@ namespace CreatePS
                                                 object[] lsAttribs = (object[])Item.GetType().InvokeMember("GetAttributes", BindingFlags.InvokeMethod, null, Item, null);
                                                 if (lsAttribs != null)
                                                 {
-                                                    ltemp = lsAttribs.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, lsAttribs, null);
+                                                    ltemp = lsAttribs.Length;
                                                     if (ltemp != null)
                                                     {
                                                         lAttribCount = Convert.ToInt32(ltemp);
@@ -1195,13 +1189,11 @@ namespace CreatePS
                     oSelectionSets = this.moActiveDoc.GetType().InvokeMember("SelectionSets", BindingFlags.GetProperty, null, this.moActiveDoc, null);
                     if (oSelectionSets != null)
                     {
-                        lsParameter = null;
                         lsParameter = new object[1];
                         lsParameter[0] = "DELWRENCH";
                         if (this.IsSelectionSetFound("DELWRENCH", 1, ref rsErr) == 0)
                         {
                             oSelectionSets.GetType().InvokeMember("Add", BindingFlags.InvokeMethod, null, oSelectionSets, lsParameter);
-                            lsParameter = null;
                             lsParameter = new object[5];
                             lsParameter[0] = SelectionMode.acSelectionSetAll;
                             lsParameter[1] = Type.Missing;
@@ -1245,7 +1237,6 @@ namespace CreatePS
                 }
                 else if (iSpace == AcadSpace.AcadPaperSpace)
                 {
-                    lsParameters = null;
                     lsParameters = new object[1];
                     lsParameters[0] = iSpaceIndex;
                     oAcadSpace = this.moActiveDoc.GetType().InvokeMember("PaperSpace", BindingFlags.GetProperty, null, this.moActiveDoc, lsParameters);
@@ -1303,9 +1294,7 @@ namespace CreatePS
                             // Each item is read by index from 0 to Count-1, so roBlocks keeps the
                             // selection order.
                             int iCount = Convert.ToInt32(oCount.ToString());
-                            roBlocks = null;
                             roBlocks = new object[iCount];
-                            filter = null;
                             filter = new object[1];
                             // The filter array is reused as the one-element argument for Item,
                             // indexed from 0 to Count-1.
@@ -1440,7 +1429,7 @@ namespace CreatePS
             {
                 if (this.GetAttributes(oBlock, ref Atts, ref rsErr) == ReturnCodes.Success)
                 {
-                    loTemp = Atts.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, Atts, null);
+                    loTemp = Atts.Length;
                     if (loTemp != null)
                     {
                         i = Convert.ToInt32(loTemp);
@@ -1577,7 +1566,6 @@ namespace CreatePS
                         // origin (0,0,0).
                         if (vdInsPoint == null || vdInsPoint.Length != 3)
                         {
-                            vdInsPoint = null;
                             vdInsPoint = new double[3];
                             vdInsPoint[0] = 0;
                             vdInsPoint[1] = 0;
@@ -1586,7 +1574,6 @@ namespace CreatePS
                         // A missing or malformed scale falls back to 1 on all three axes.
                         if (vdScale == null || vdScale.Length != 3)
                         {
-                            vdScale = null;
                             vdScale = new double[3];
                             vdScale[0] = 1;
                             vdScale[1] = 1;
@@ -1702,7 +1689,6 @@ namespace CreatePS
             {
                 if (this.moAcadApp != null && this.moActiveDoc != null)
                 {
-                    lsParameter = null;
                     lsParameter = new object[1];
                     lsParameter[0] = "W_TESTSET_";
                     // The message text from the selection-set lookup is collected in the audit
@@ -1714,7 +1700,6 @@ namespace CreatePS
                         if (oSelectionSets != null)
                         {
                             oSelectionSets = oSelectionSets.GetType().InvokeMember("Add", BindingFlags.InvokeMethod, null, oSelectionSets, lsParameter);
-                            lsParameter = null;
                             lsParameter = new object[5];
                             lsParameter[0] = SelectionMode.acSelectionSetAll;
                             lsParameter[1] = Type.Missing;
@@ -1732,7 +1717,6 @@ namespace CreatePS
                                     int licnt = Convert.ToInt32(oCount.ToString());
                                     for (i = 0; i < licnt; i++)
                                     {
-                                        lsParameter = null;
                                         lsParameter = new object[1];
                                         lsParameter[0] = i;
                                         oBlock = oSelectionSets.GetType().InvokeMember("Item", BindingFlags.InvokeMethod, null, oSelectionSets, lsParameter);
@@ -2011,7 +1995,6 @@ namespace CreatePS
             {
                 // A fresh DataSet always replaces whatever the caller passed in, so earlier
                 // results are discarded.
-                rDSXrefs = null;
                 rDSXrefs = new DataSet();
                 rDt = rDSXrefs.Tables.Add("FILES");
                 rDt.Columns.Add("SL_NO", typeof(Int32));
@@ -2074,7 +2057,6 @@ namespace CreatePS
 
 
                         //Select all online blocks in model space and make it a Selection Set
-                        lsParameter = null;
                         lsParameter = new object[5];
                         lsParameter[0] = SelectionMode.acSelectionSetAll;
                         lsParameter[1] = Type.Missing;
@@ -2092,7 +2074,6 @@ namespace CreatePS
                                 for (i = 0; i < licount; i++)
                                 {
 
-                                    lsParameter = null;
                                     lsParameter = new object[1];
                                     lsParameter[0] = i;
                                     oEnt = oTemp.GetType().InvokeMember("Item", BindingFlags.InvokeMethod, null, oTemp, lsParameter);
@@ -2185,7 +2166,7 @@ namespace CreatePS
                                             // version string with no dot makes Substring throw.
                                             // The outer catch is empty, so the whole relation pass
                                             // then returns Failure with no message.
-                                            if (Convert.ToInt32(versionsubst.Substring(0, Convert.ToInt32(versionsubst.IndexOf(".").ToString())).ToString()) < 17)
+                                            if (Convert.ToInt32(versionsubst.Substring(0, versionsubst.IndexOf("."))) < 17)
                                             {
                                                 // Below major version 17 the child file name is
                                                 // built from the block name plus ".dwg". This only
@@ -2328,7 +2309,7 @@ namespace CreatePS
                                             // Both places must agree, or parent and child names
                                             // will be formed differently and the FILES lookup will
                                             // miss.
-                                            if (Convert.ToInt32(versionsubst.Substring(0, Convert.ToInt32(versionsubst.IndexOf(".").ToString())).ToString()) < 17)
+                                            if (Convert.ToInt32(versionsubst.Substring(0, versionsubst.IndexOf("."))) < 17)
                                             {
                                                 oTemp = oDB.GetType().InvokeMember("Name", BindingFlags.GetProperty, null, oDB, null);
                                                 if (oTemp != null)
@@ -2575,7 +2556,6 @@ namespace CreatePS
 
 
                         //Select all online blocks in model space and make it a Selection Set
-                        lsParameter = null;
                         lsParameter = new object[5];
                         lsParameter[0] = SelectionMode.acSelectionSetAll;
                         lsParameter[1] = Type.Missing;
@@ -2594,7 +2574,6 @@ namespace CreatePS
                                 for (i = 0; i < licount; i++)
                                 {
 
-                                    lsParameter = null;
                                     lsParameter = new object[1];
                                     lsParameter[0] = i;
                                     oEnt = oTemp.GetType().InvokeMember("Item", BindingFlags.InvokeMethod, null, oTemp, lsParameter);
@@ -2607,7 +2586,6 @@ namespace CreatePS
                                             {
                                                 rsErr = oValue.ToString();
                                                 SourceFileName = Path.GetFileName(rsErr);
-                                                lsParameter = null;
                                                 lsParameter = new object[1];
                                                 lsParameter[0] = SourceFileName;
                                                 oEnt.GetType().InvokeMember("Path", BindingFlags.SetProperty, null, oEnt, lsParameter);
@@ -2685,7 +2663,7 @@ namespace CreatePS
                 rsErr = WMsg.MsgManager.GetMessage("M_6941");
                 return liResult;
             }
-            if (System.IO.Path.GetExtension(vsSourceFilePath).ToString().Trim().ToUpper().Equals(".DWG") == false)
+            if (System.IO.Path.GetExtension(vsSourceFilePath).Trim().ToUpper().Equals(".DWG") == false)
             {
                 rsErr = WMsg.MsgManager.GetMessage("M_6945");
                 return liResult;
@@ -2830,9 +2808,7 @@ namespace CreatePS
         private int AutoCAD_ValidateValue(int viFieldType, string vsLocation, string vsContainer, ref int riTargetExists, ref string rsErr)
         {
             int liRet = -1;
-            int liretV = -1;
-            int liFinalValue = viFieldType;
-            switch (liFinalValue)
+            switch (viFieldType)
             {
                 case FieldType.AttributeValue:
                     if (this.Validate_Attribute(vsLocation, vsContainer, ref rsErr) != ReturnCodes.Success)
@@ -2863,11 +2839,7 @@ namespace CreatePS
                     break;
 
             }
-            if (liRet == 1)
-            {
-                liretV = 1;
-            }
-            return liretV;
+            return liRet;
         }
         public int AutoCAD_GetValues(string vsSourceFilePath, ref DataSet roDsAutoCADFileData, ref string rsErr)
         {
@@ -2892,7 +2864,7 @@ namespace CreatePS
                 rsErr = WMsg.MsgManager.GetMessage("M_6941");
                 return liResult;
             }
-            if (System.IO.Path.GetExtension(vsSourceFilePath).ToString().Trim().ToUpper().Equals(".DWG") == false)
+            if (System.IO.Path.GetExtension(vsSourceFilePath).Trim().ToUpper().Equals(".DWG") == false)
             {
                 rsErr = WMsg.MsgManager.GetMessage("M_6945");
                 return liResult;
@@ -3034,9 +3006,7 @@ namespace CreatePS
         private int AutoCAD_GetValue(int viFieldType, string vsLocation, string vsContainer, ref object rsValue, ref int riTargetExists, ref string rsErr)
         {
             int liRet = -1;
-            int liretV = -1;
-            int liFinalValue = viFieldType;
-            switch (liFinalValue)
+            switch (viFieldType)
             {
                 case FieldType.AttributeValue:
                     if (this.GetAttributeValue(vsLocation, vsContainer, ref rsValue, ref rsErr) != ReturnCodes.Success)
@@ -3064,12 +3034,7 @@ namespace CreatePS
                     break;
 
             }
-            if (liRet == 1)
-            {
-                liretV = 1;
-
-            }
-            return liretV;
+            return liRet;
         }
         public int AutoCAD_SetValues(string vsSourceFilePath, ref DataSet roDsAutoCADFileData, ref string rsErr)
         {
@@ -3091,7 +3056,7 @@ namespace CreatePS
                 rsErr = WMsg.MsgManager.GetMessage("M_6941");
                 return liResult;
             }
-            if (System.IO.Path.GetExtension(vsSourceFilePath).ToString().Trim().ToUpper().Equals(".DWG") == false)
+            if (System.IO.Path.GetExtension(vsSourceFilePath).Trim().ToUpper().Equals(".DWG") == false)
             {
                 rsErr = WMsg.MsgManager.GetMessage("M_6945");
                 return liResult;
@@ -3228,9 +3193,7 @@ namespace CreatePS
         private int AutoCAD_SetValue(int viFieldType, string vsLocation, string vsContainer, string vsValue, ref int riTargetExists, ref string rsErr)
         {
             int liRet = -1;
-            int liretV = -1;
-            int liFinalValue = viFieldType;
-            switch (liFinalValue)
+            switch (viFieldType)
             {
                 case FieldType.AttributeValue:
                     // The bool overload matches the block by Name and searches model space
@@ -3256,12 +3219,7 @@ namespace CreatePS
 
             }
 
-            if (liRet == 1)
-            {
-                liretV = 1;
-
-            }
-            return liretV;
+            return liRet;
 
         }
         /// <summary>
@@ -3295,7 +3253,6 @@ namespace CreatePS
                             lBlockCount = Convert.ToInt32(ltemp);
                             if (lBlockCount > 0)
                             {
-                                lsParameter = null;
                                 lsParameter = new object[1];
                                 for (i = 0; i < lBlockCount; i++)
                                 {
@@ -3318,7 +3275,7 @@ namespace CreatePS
                                                     object[] lsAttribs = (object[])Item.GetType().InvokeMember("GetAttributes", BindingFlags.InvokeMethod, null, Item, null);
                                                     if (lsAttribs != null)
                                                     {
-                                                        ltemp = lsAttribs.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, lsAttribs, null);
+                                                        ltemp = lsAttribs.Length;
                                                         if (ltemp != null)
                                                         {
                                                             lAttribCount = Convert.ToInt32(ltemp);
@@ -3400,7 +3357,7 @@ namespace CreatePS
                         lsPath = oTemp.ToString();
                         // ZoomAll runs only for major version 16 or above. For example, "17.1s"
                         // gives 17. A parse or call error is logged and plotting continues.
-                        if (Convert.ToInt32(lsPath.Substring(0, Convert.ToInt32(lsPath.IndexOf(".").ToString())).ToString()) > 16)
+                        if (Convert.ToInt32(lsPath.Substring(0, lsPath.IndexOf("."))) > 16)
                         {
                             this.moAcadApp.GetType().InvokeMember("ZoomAll", BindingFlags.InvokeMethod, null, this.moAcadApp, null);
                         }
@@ -3470,7 +3427,7 @@ namespace CreatePS
                         // or null, is Failure.
                         if (oRet.GetType() == typeof(bool))
                         {
-                            if (Convert.ToBoolean(oRet.ToString()))
+                            if ((bool)oRet)
                             {
                                 lRet = ReturnCodes.Success;
                             }
@@ -3598,7 +3555,7 @@ namespace CreatePS
                     {
                         if (oRet.GetType() == typeof(bool))
                         {
-                            if (Convert.ToBoolean(oRet.ToString()))
+                            if ((bool)oRet)
                             {
                                 lRet = ReturnCodes.Success;
                             }

@@ -57,7 +57,7 @@ namespace CreatePS
             {
             }
 
-            string sMachineName = System.Environment.MachineName.ToString();
+            string sMachineName = System.Environment.MachineName;
 
 
             sErrMessage = "-----------------------------------------" + "\r\n"
@@ -70,14 +70,12 @@ namespace CreatePS
             sErrMessage = sErrMessage + sErrShownToUser;
             sErrMessage += "\r\n" + "Error Messages Followings" + "\r\n" + "***--*-**-****-*****-****" + "\r\n";
             sErrMessage = sErrMessage + Eror + "\r\n" + "\r\n";
-            string strFile = sFile;
             try
             {
-                buffer = new byte[0];
                 // ASCII turns non-ASCII characters into '?'; a surrogate pair gives one byte, so
                 // the byte count can be less than sErrMessage.Length.
                 buffer = System.Text.Encoding.ASCII.GetBytes(sErrMessage);
-                objFilestream = new FileStream(strFile, FileMode.Append, FileAccess.Write);
+                objFilestream = new FileStream(sFile, FileMode.Append, FileAccess.Write);
 
                 if (objFilestream.CanWrite)
                 {

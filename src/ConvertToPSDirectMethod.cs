@@ -141,21 +141,21 @@ namespace CreatePS
         public static string SaveandUpdateDefaultPrinter(string strNewPrinter)
         {
             string strOldPrinter;
-            Microsoft.Win32.RegistryKey HKCR = Registry.ClassesRoot;
+            Microsoft.Win32.RegistryKey WindowsKey;
 
             //Read the Current Printer
-            HKCR = Registry.CurrentUser.OpenSubKey("Software\\\\Microsoft\\\\Windows NT\\\\CurrentVersion\\\\Windows", true);
+            WindowsKey = Registry.CurrentUser.OpenSubKey("Software\\\\Microsoft\\\\Windows NT\\\\CurrentVersion\\\\Windows", true);
 
             //Create the SubKey If Not exists.
-            if ((HKCR == null))
+            if ((WindowsKey == null))
             {
-                HKCR.CreateSubKey("Device");
+                WindowsKey.CreateSubKey("Device");
                 strOldPrinter = "";
             }
             else
             {
                 //Get the current printer
-                strOldPrinter = (string)(HKCR.GetValue("Device"));
+                strOldPrinter = (string)(WindowsKey.GetValue("Device"));
             }
 
             //Update the Printer to Set as Default
@@ -163,9 +163,9 @@ namespace CreatePS
             {
                 // Writes only when the value differs, so restoring the same printer does not
                 // rewrite the key.
-                HKCR.SetValue("Device", strNewPrinter);
+                WindowsKey.SetValue("Device", strNewPrinter);
             }
-            HKCR.Close();
+            WindowsKey.Close();
 
             //Return the Old Printer
             return strOldPrinter;

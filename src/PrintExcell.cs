@@ -66,8 +66,7 @@ namespace CreatePS
                         oParms[3] = false;                  //Preview
                         oParms[4] = sPrintDevise;           //Active Printer
                         oParms[5] = sPort != string.Empty;  //Print To File
-                        // Although labelled PrToFileName, this slot is Collate by position.
-                        oParms[6] = false;                  //PrToFileName   
+                        oParms[6] = false;                  //Collate
                         if (sPort != string.Empty)
                             oParms[7] = sPort;              //PrToFileName
 

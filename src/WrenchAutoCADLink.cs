@@ -1330,7 +1330,7 @@ namespace CreatePS
         /// </summary>
         private ReturnCodes MakeSelectionSet(string vsName, object[] voParams, ref object roSelSet, ref string rsErr)
         {
-            object oAcName = null;
+            object oSelectionSets = null;
             object loSelSet = null;
             object[] lsParameter = null;
             ReturnCodes lRet = ReturnCodes.Failure;
@@ -1339,15 +1339,15 @@ namespace CreatePS
             {
                 if (this.IsSelectionSetFound(vsName, 1, ref rsErr) != -1)
                 {
-                    oAcName = this.moActiveDoc.GetType().InvokeMember("SelectionSets", BindingFlags.GetProperty, null, this.moActiveDoc, null);
-                    if (oAcName != null)
+                    oSelectionSets = this.moActiveDoc.GetType().InvokeMember("SelectionSets", BindingFlags.GetProperty, null, this.moActiveDoc, null);
+                    if (oSelectionSets != null)
                     {
                         //Declaring  a new Selection set
                         lsParameter = new object[1];
                         lsParameter[0] = vsName;
                         // Adding the set before Select is required, because Select fills an
                         // existing named set.
-                        loSelSet = oAcName.GetType().InvokeMember("Add", BindingFlags.InvokeMethod, null, oAcName, lsParameter);
+                        loSelSet = oSelectionSets.GetType().InvokeMember("Add", BindingFlags.InvokeMethod, null, oSelectionSets, lsParameter);
                         if (loSelSet != null)
                         {
                             loSelSet.GetType().InvokeMember("Select", BindingFlags.InvokeMethod, null, loSelSet, voParams);
@@ -1370,7 +1370,7 @@ namespace CreatePS
                 rsErr = e.Message;
 
             }
-            oAcName = null;
+            oSelectionSets = null;
             loSelSet = null;
             lsParameter = null;
 
@@ -1800,10 +1800,10 @@ namespace CreatePS
         private ReturnCodes GetListOfAllXrefs(ref DataSet rDSXrefs, ref string rsErr)
         {
             ReturnCodes lRet = ReturnCodes.Failure;
-            string olsValue = string.Empty;
+            string lsXrefPath = string.Empty;
             object oDB=null;
             object loValue = null;
-            object oFeature1 = null;
+            object oFileDependencies = null;
             object oTemp=null;
             string lsFullName = string.Empty;
             string lsRootName = string.Empty;
@@ -1835,10 +1835,10 @@ namespace CreatePS
                 if (oDB != null && lsRootName != string.Empty && lsRootpath != string.Empty)
                 {
                     //Get the File Dependecies
-                    oFeature1 = oDB.GetType().InvokeMember("FileDependencies", BindingFlags.GetProperty, null, oDB, null);
-                    if (oFeature1 != null)
+                    oFileDependencies = oDB.GetType().InvokeMember("FileDependencies", BindingFlags.GetProperty, null, oDB, null);
+                    if (oFileDependencies != null)
                     {
-                        oTemp = oFeature1.GetType().InvokeMember("Count", BindingFlags.GetProperty, null, oFeature1, null);
+                        oTemp = oFileDependencies.GetType().InvokeMember("Count", BindingFlags.GetProperty, null, oFileDependencies, null);
                         if (oTemp != null)
                         {
                             licount = Convert.ToInt32(oTemp.ToString());
@@ -1868,7 +1868,7 @@ namespace CreatePS
                             for (i = 1; i <= licount; i++)
                             {
                                 lsParameter[0] = i;
-                                oTemp = oFeature1.GetType().InvokeMember("Item", BindingFlags.InvokeMethod, null, oFeature1, lsParameter);
+                                oTemp = oFileDependencies.GetType().InvokeMember("Item", BindingFlags.InvokeMethod, null, oFileDependencies, lsParameter);
                                 if (oTemp != null)
                                 {
                                     loValue = oTemp.GetType().InvokeMember("Feature", BindingFlags.GetProperty, null, oTemp, null);
@@ -1877,20 +1877,20 @@ namespace CreatePS
                                         loValue = oTemp.GetType().InvokeMember("FullFileName", BindingFlags.GetProperty, null, oTemp, null);
                                         if (loValue != null)
                                         {
-                                            olsValue = oTemp.GetType().InvokeMember("FoundPath", BindingFlags.GetProperty, null, oTemp, null).ToString().Trim();
+                                            lsXrefPath = oTemp.GetType().InvokeMember("FoundPath", BindingFlags.GetProperty, null, oTemp, null).ToString().Trim();
                                             lsFullName = loValue.ToString().Trim();
                                             // If FoundPath is empty or is not an existing folder,
                                             // the stored FullFileName is used as the path instead.
-                                            if (olsValue == string.Empty || !Directory.Exists(olsValue))
+                                            if (lsXrefPath == string.Empty || !Directory.Exists(lsXrefPath))
                                             {
-                                                olsValue = lsFullName;
+                                                lsXrefPath = lsFullName;
                                             }
                                             else
                                             {
                                                 // FoundPath is joined to the file name with no
                                                 // separator added, so it is expected to end in one.
                                                 // For example, "C:\x\" + "b.dwg" gives "C:\x\b.dwg".
-                                                olsValue = Path.GetFullPath(olsValue + Path.GetFileName(lsFullName));
+                                                lsXrefPath = Path.GetFullPath(lsXrefPath + Path.GetFileName(lsFullName));
                                             }
                                             SourceFileName = Path.GetFileName(lsFullName);
                                             if (rDSXrefs.Tables["FILES"].Rows.Count > 0)
@@ -1905,9 +1905,9 @@ namespace CreatePS
                                                     // again; the first row wins. Its path is replaced
                                                     // only when that row was unreadable and the new path
                                                     // now exists.
-                                                    if (Convert.ToInt32(lrTemp[0]["READ_STATUS"].ToString()) == 0 && File.Exists(olsValue))
+                                                    if (Convert.ToInt32(lrTemp[0]["READ_STATUS"].ToString()) == 0 && File.Exists(lsXrefPath))
                                                     {
-                                                        lrTemp[0]["FILE_PATH"] = olsValue;
+                                                        lrTemp[0]["FILE_PATH"] = lsXrefPath;
                                                         rDSXrefs.Tables["FILES"].AcceptChanges();
                                                     }
                                                     // The duplicate dependency is skipped after the
@@ -1920,14 +1920,14 @@ namespace CreatePS
 
                                             rDr["SL_NO"] = liSlNo++;
                                             rDr["FILE_NAME"] = SourceFileName;
-                                            rDr["FILE_PATH"] = olsValue;
+                                            rDr["FILE_PATH"] = lsXrefPath;
                                             rDr["IS_ROOT"] = 0;
                                             rDr["WRENCH_STATUS"] = 0;
                                             rDr["IS_FIRST_LEVEL"] = 0;
                                             // A missing file still gets a row. It is marked
                                             // READ_STATUS 0 with a message, so callers can report
                                             // it rather than lose it.
-                                            if (!File.Exists(olsValue))
+                                            if (!File.Exists(lsXrefPath))
                                             {
                                                 rDr["MESSAGE"] = "The XREF file is not existing in the path";
                                                 rDr["READ_STATUS"] = 0;
@@ -2468,7 +2468,7 @@ namespace CreatePS
             ReturnCodes lRet = ReturnCodes.Failure;
             object oDB = null;
             object loValue = null;
-            object oFeature1 = null;
+            object oFileDependencies = null;
             object oTemp = null;
             string lsRootName = string.Empty;
             string lsRootpath = string.Empty;
@@ -2490,10 +2490,10 @@ namespace CreatePS
                 oDB = this.moActiveDoc.GetType().InvokeMember("Database", BindingFlags.GetProperty, null, this.moActiveDoc, null);
                 if (oDB != null && lsRootName != string.Empty && lsRootpath != string.Empty)
                 {
-                    oFeature1 = oDB.GetType().InvokeMember("FileDependencies", BindingFlags.GetProperty, null, oDB, null);
-                    if (oFeature1 != null)
+                    oFileDependencies = oDB.GetType().InvokeMember("FileDependencies", BindingFlags.GetProperty, null, oDB, null);
+                    if (oFileDependencies != null)
                     {
-                        oTemp = oFeature1.GetType().InvokeMember("Count", BindingFlags.GetProperty, null, oFeature1, null);
+                        oTemp = oFileDependencies.GetType().InvokeMember("Count", BindingFlags.GetProperty, null, oFileDependencies, null);
                         if (oTemp != null)
                         {
                             licount = Convert.ToInt32(oTemp.ToString());
@@ -2501,7 +2501,7 @@ namespace CreatePS
                             for (i = 1; i <= licount; i++)
                             {
                                 lsParameter[0] = i;
-                                oTemp = oFeature1.GetType().InvokeMember("Item", BindingFlags.InvokeMethod, null, oFeature1, lsParameter);
+                                oTemp = oFileDependencies.GetType().InvokeMember("Item", BindingFlags.InvokeMethod, null, oFileDependencies, lsParameter);
                                 if (oTemp != null)
                                 {
                                     loValue = oTemp.GetType().InvokeMember("Feature", BindingFlags.GetProperty, null, oTemp, null);
@@ -2649,7 +2649,7 @@ namespace CreatePS
             int i = 0;
             int rowcount = 0;
             int liFieldType = 0;
-            int liAutoCADWindowMode = 0;
+            int liTargetExists = 0;
             int liDocumentopenFlag = 0;
             int liAutoCADAppFlag = 0;
             object oDocs;
@@ -2733,7 +2733,7 @@ namespace CreatePS
                                 rowcount = roDsAutoCADFileData.Tables[0].Rows.Count;
                                 for (i = 0; i < rowcount; i++)
                                 {
-                                    liAutoCADWindowMode = 0;
+                                    liTargetExists = 0;
                                     liFieldType = Convert.ToInt32(roDsAutoCADFileData.Tables[0].Rows[i]["CHAR_MODE"].ToString());
                                     lsLocation = roDsAutoCADFileData.Tables[0].Rows[i]["LOCATION"].ToString();
                                     lsContainer = roDsAutoCADFileData.Tables[0].Rows[i]["CONTAINER"].ToString();
@@ -2742,18 +2742,18 @@ namespace CreatePS
                                         roDsAutoCADFileData.Tables[0].Rows[i]["TARGET_EXISTS"] = "-1";
                                         continue;
                                     }
-                                    // The window-mode variable receives the target-exists flag: 1
-                                    // when found, otherwise the 0 it was reset to.
-                                    liret = AutoCAD_ValidateValue(liFieldType, lsLocation, lsContainer, ref liAutoCADWindowMode, ref errMsg);
+                                    // TARGET_EXISTS gets 1 when the target is found, otherwise the 0
+                                    // it was reset to.
+                                    liret = AutoCAD_ValidateValue(liFieldType, lsLocation, lsContainer, ref liTargetExists, ref errMsg);
                                     if (liret != 1)
                                     {
-                                        roDsAutoCADFileData.Tables[0].Rows[i]["TARGET_EXISTS"] = liAutoCADWindowMode.ToString();
+                                        roDsAutoCADFileData.Tables[0].Rows[i]["TARGET_EXISTS"] = liTargetExists.ToString();
                                         roDsAutoCADFileData.Tables[0].Rows[i]["EXCEPTION"] = errMsg;
 
                                     }
                                     else
                                     {
-                                        roDsAutoCADFileData.Tables[0].Rows[i]["TARGET_EXISTS"] = liAutoCADWindowMode.ToString();
+                                        roDsAutoCADFileData.Tables[0].Rows[i]["TARGET_EXISTS"] = liTargetExists.ToString();
                                     }
 
 
@@ -2849,7 +2849,7 @@ namespace CreatePS
             int i = 0;
             int rowcount = 0;
             int liFieldType = 0;
-            int liAutoCADWindowMode = 0;
+            int liTargetExists = 0;
             int liDocumentopenFlag = 0;
             int liAutoCADAppFlag = 0;
             object oDocs;
@@ -2929,7 +2929,7 @@ namespace CreatePS
                                 for (i = 0; i < rowcount; i++)
                                 {
 
-                                    liAutoCADWindowMode = 0;
+                                    liTargetExists = 0;
                                     liFieldType = Convert.ToInt32(roDsAutoCADFileData.Tables[0].Rows[i]["CHAR_MODE"].ToString());
                                     lsLocation = roDsAutoCADFileData.Tables[0].Rows[i]["LOCATION"].ToString();
                                     lsContainer = roDsAutoCADFileData.Tables[0].Rows[i]["CONTAINER"].ToString();
@@ -2939,7 +2939,7 @@ namespace CreatePS
                                         roDsAutoCADFileData.Tables[0].Rows[i]["TARGET_EXISTS"] = "-1";
                                         continue;
                                     }
-                                    liret = AutoCAD_GetValue(liFieldType, lsLocation, lsContainer, ref liResultValue, ref liAutoCADWindowMode, ref lsException);
+                                    liret = AutoCAD_GetValue(liFieldType, lsLocation, lsContainer, ref liResultValue, ref liTargetExists, ref lsException);
                                     if (liret != 1)
                                     {
                                         roDsAutoCADFileData.Tables[0].Rows[i]["TARGET_EXISTS"] = "0";
@@ -3039,7 +3039,7 @@ namespace CreatePS
         public int AutoCAD_SetValues(string vsSourceFilePath, ref DataSet roDsAutoCADFileData, ref string rsErr)
         {
             string errMsg = "";
-            int liret = -1, liAutoCADWindowMode = 0, liDocumentopenFlag = 0, liAutoCADAppFlag = 0;
+            int liret = -1, liTargetExists = 0, liDocumentopenFlag = 0, liAutoCADAppFlag = 0;
             int liResult = -1;
             int i = 0;
             int rowcount = 0;
@@ -3116,7 +3116,7 @@ namespace CreatePS
                                 rowcount = roDsAutoCADFileData.Tables[0].Rows.Count;
                                 for (i = 0; i < rowcount; i++)
                                 {
-                                    liAutoCADWindowMode = 0;
+                                    liTargetExists = 0;
                                     liFieldType = Convert.ToInt32(roDsAutoCADFileData.Tables[0].Rows[i]["CHAR_MODE"].ToString());
                                     lsLocation = roDsAutoCADFileData.Tables[0].Rows[i]["LOCATION"].ToString();
                                     lsContainer = roDsAutoCADFileData.Tables[0].Rows[i]["CONTAINER"].ToString();
@@ -3127,7 +3127,7 @@ namespace CreatePS
                                         continue;
                                     }
 
-                                    liret = AutoCAD_SetValue(liFieldType, lsLocation, lsContainer, lsValue, ref liAutoCADWindowMode, ref lsException);
+                                    liret = AutoCAD_SetValue(liFieldType, lsLocation, lsContainer, lsValue, ref liTargetExists, ref lsException);
                                     if (liret != 1)
                                     {
                                         roDsAutoCADFileData.Tables[0].Rows[i]["TARGET_EXISTS"] = "0";
@@ -3338,7 +3338,7 @@ namespace CreatePS
             object oLayout = new object();      //Getting the layout method from the Model Space.
             object[] argument = null;
             object oTemp = null;
-            string lsPath = string.Empty;
+            string lsVersion = string.Empty;
             try
             {
                 lsParameter[0] = sport;
@@ -3354,10 +3354,10 @@ namespace CreatePS
                     {
                         //To fit all the objects in the drawing area if the AutoCAD Version is more than 16
                         oTemp = this.moAcadApp.GetType().InvokeMember("Version", BindingFlags.GetProperty, null, this.moAcadApp, null);
-                        lsPath = oTemp.ToString();
+                        lsVersion = oTemp.ToString();
                         // ZoomAll runs only for major version 16 or above. For example, "17.1s"
                         // gives 17. A parse or call error is logged and plotting continues.
-                        if (Convert.ToInt32(lsPath.Substring(0, lsPath.IndexOf("."))) > 16)
+                        if (Convert.ToInt32(lsVersion.Substring(0, lsVersion.IndexOf("."))) > 16)
                         {
                             this.moAcadApp.GetType().InvokeMember("ZoomAll", BindingFlags.InvokeMethod, null, this.moAcadApp, null);
                         }
@@ -3401,11 +3401,11 @@ namespace CreatePS
                             try
                             {
                                 oTemp = this.moAcadApp.GetType().InvokeMember("Version", BindingFlags.GetProperty, null, this.moAcadApp, null);
-                                lsPath = oTemp.ToString();
+                                lsVersion = oTemp.ToString();
                                 // BACKGROUNDPLOT is set to 0 so that PlotToFile runs in the
                                 // foreground and has finished when it returns. This is skipped
                                 // only for that exact version string.
-                                if (lsPath.Trim() != "16.0s (LMS Tech)")
+                                if (lsVersion.Trim() != "16.0s (LMS Tech)")
                                 {
                                     object[] param = new object[2];
                                     param[0] = "BACKGROUNDPLOT";
@@ -3477,7 +3477,7 @@ namespace CreatePS
             object[] argument = null;
             string[] lsSheetSize;
             object oTemp;
-            string lsPath;
+            string lsVersion;
             try
             {
                 lsParameter[0] = sDevicename;
@@ -3535,10 +3535,10 @@ namespace CreatePS
                         try
                         {
                             oTemp = this.moAcadApp.GetType().InvokeMember("Version", BindingFlags.GetProperty, null, this.moAcadApp, null);
-                            lsPath = oTemp.ToString();
+                            lsVersion = oTemp.ToString();
                             // As in printtofile, background plotting is turned off so PlotToDevice
                             // completes before returning. Errors here are ignored.
-                            if (lsPath.Trim() != "16.0s (LMS Tech)")
+                            if (lsVersion.Trim() != "16.0s (LMS Tech)")
                             {
                                 object[] param = new object[2];
                                 param[0] = "BACKGROUNDPLOT";

@@ -12,7 +12,7 @@ namespace CreatePS
         /// Appends one error block to a log file named by day, hour and minute, so all errors in
         /// the same minute share one file.
         /// </summary>
-        public void WriteErrorLogs(string Eror, string sErrShownToUser, string sFormName)
+        public void WriteErrorLogs(string sError, string sErrShownToUser, string sFormName)
         {
 
             byte[] buffer = null;
@@ -69,7 +69,7 @@ namespace CreatePS
             sErrMessage += "Error message displayed to the User" + "\r\n" + "*******------*************-----****" + "\r\n";
             sErrMessage = sErrMessage + sErrShownToUser;
             sErrMessage += "\r\n" + "Error Messages Followings" + "\r\n" + "***--*-**-****-*****-****" + "\r\n";
-            sErrMessage = sErrMessage + Eror + "\r\n" + "\r\n";
+            sErrMessage = sErrMessage + sError + "\r\n" + "\r\n";
             try
             {
                 // ASCII turns non-ASCII characters into '?'; a surrogate pair gives one byte, so

@@ -280,7 +280,7 @@ namespace CreatePS
 
                     //Make the application visible
                     targetParameters = new object[] { true }; 
-                    (moProjectApp).GetType().InvokeMember("Visible", System.Reflection.BindingFlags.SetProperty, null, moProjectApp, targetParameters);                                       
+                    moProjectApp.GetType().InvokeMember("Visible", System.Reflection.BindingFlags.SetProperty, null, moProjectApp, targetParameters);                                       
                     retCode = ReturnCodes.Success;
                 }
                 catch (Exception ex)
@@ -314,7 +314,6 @@ namespace CreatePS
                         retCode = ReturnCodes.Success;
                     else
                         throw new Exception("Failed to open workbook.");
-                    retCode = ReturnCodes.Success;
                 }
                 catch (Exception ex)
                 {
@@ -345,7 +344,6 @@ namespace CreatePS
                         retCode = ReturnCodes.Success;
                     else
                         throw new Exception("Failed to Print workbook.");
-                    retCode = ReturnCodes.Success;
                 }
                 catch (Exception ex)
                 {
@@ -378,7 +376,6 @@ namespace CreatePS
                     }
                     else
                         throw new Exception("Failed to quit application.");
-                    retCode = ReturnCodes.Success;
                 }
                 catch (Exception ex)
                 {
